@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MakePeristent : MonoBehaviour {
+
+	void Awake(){
+		DontDestroyOnLoad (this.gameObject);
+	}
+}
