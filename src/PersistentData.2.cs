@@ -2,7 +2,6 @@ using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 using System;
 using System.Runtime.Serialization.Formatters.Binary;
-using Parse;
 
 [System.Serializable]
 public class Championship {

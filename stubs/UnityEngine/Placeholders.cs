@@ -1,0 +1,111 @@
+// Stand-in for UnityEngine's assets and components that only hold state here (no renderer, audio
+// device or physics): materials, textures, meshes, renderers, GUI elements, cameras, particles,
+// audio and rigid bodies.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class Texture : Object { }
+	public class Cubemap : Texture { }
+	public class Mesh : Object { }
+
+	public class Material : Object
+	{
+		internal readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+		internal readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+		internal readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+
+		public Material() { }
+		public Material(Material source)
+		{
+			name = source.name;
+			floats = new Dictionary<string, float>(source.floats);
+			textures = new Dictionary<string, Texture>(source.textures);
+			colors = new Dictionary<string, Color>(source.colors);
+		}
+		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
+		public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
+		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public Material sharedMaterial;
+		/// <summary>As in Unity, reading material gives this renderer its own copy of the shared one.</summary>
+		public Material material
+		{
+			get
+			{
+				if (sharedMaterial != null && !ownMaterial)
+				{
+					sharedMaterial = new Material(sharedMaterial) { name = sharedMaterial.name + " (Instance)" };
+					ownMaterial = true;
+				}
+				return sharedMaterial;
+			}
+			set { sharedMaterial = value; ownMaterial = true; }
+		}
+		bool ownMaterial;
+	}
+	public class MeshRenderer : Renderer { }
+
+	public class MeshFilter : Component
+	{
+		public Mesh mesh;
+	}
+
+	public class GUITexture : Behaviour
+	{
+		public Texture texture;
+	}
+
+	public class GUIText : Behaviour
+	{
+		public string text = string.Empty;
+	}
+
+	public class Camera : Behaviour
+	{
+		/// <summary>The active camera whose object is tagged or named MainCamera.</summary>
+		public static Camera main
+		{
+			get
+			{
+				return UnityHost.SceneObjects()
+					.Where(g => g.activeInHierarchy && (g.tag == "MainCamera" || g.name == "MainCamera"))
+					.Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
+			}
+		}
+	}
+
+	public class Rigidbody : Component
+	{
+		public Vector3 velocity;
+		public Vector3 angularVelocity;
+		public float mass = 1f;
+		public bool isKinematic;
+	}
+
+	public class AudioClip : Object
+	{
+		/// <summary>Seconds; a placeholder clip is silent and one second long unless the start says otherwise.</summary>
+		public float length = 1f;
+	}
+
+	/// <summary>Plays nothing: isPlaying holds from Play until the clip's length of game time has passed.</summary>
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public bool loop;
+		float playingUntil = -1f;
+		internal int oneShots;
+
+		public bool isPlaying { get { return playingUntil >= 0 && (loop || Time.time < playingUntil); } }
+		public void Play() { playingUntil = Time.time + (clip != null ? clip.length : 0f); }
+		public void Stop() { playingUntil = -1f; }
+		public void PlayOneShot(AudioClip clip) { oneShots++; }
+	}
+}
