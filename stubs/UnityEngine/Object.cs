@@ -12,7 +12,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-	public class Object
+	public partial class Object
 	{
 		string objectName = string.Empty;
 		internal bool destroyed;
@@ -68,7 +68,7 @@ namespace UnityEngine
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-	public sealed class GameObject : Object
+	public sealed partial class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool active = true;
@@ -173,7 +173,7 @@ namespace UnityEngine
 		public Camera camera { get { return GetComponent<Camera>(); } }
 	}
 
-	public class Component : Object
+	public partial class Component : Object
 	{
 		internal GameObject owner;
 		public GameObject gameObject { get { return owner; } internal set { owner = value; } }
@@ -201,7 +201,7 @@ namespace UnityEngine
 		public Camera camera { get { return owner.camera; } }
 	}
 
-	public class Behaviour : Component
+	public partial class Behaviour : Component
 	{
 		bool isEnabled = true;
 		public bool enabled
@@ -217,7 +217,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class MonoBehaviour : Behaviour
+	public partial class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return UnityHost.StartCoroutine(this, routine); }
 		public Coroutine StartCoroutine(string methodName)
@@ -229,19 +229,19 @@ namespace UnityEngine
 		public static void print(object message) { Debug.Log(message); }
 	}
 
-	public class Coroutine : YieldInstruction
+	public partial class Coroutine : YieldInstruction
 	{
 		internal bool done;
 	}
-	public class YieldInstruction { }
-	public sealed class WaitForSeconds : YieldInstruction
+	public partial class YieldInstruction { }
+	public sealed partial class WaitForSeconds : YieldInstruction
 	{
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute { }
+	public sealed partial class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute { }
+	public sealed partial class SerializeField : Attribute { }
 }

@@ -6,11 +6,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public class Texture : Object { }
-	public class Cubemap : Texture { }
-	public class Mesh : Object { }
+	public partial class Texture : Object { }
+	public partial class Cubemap : Texture { }
+	public partial class Mesh : Object { }
 
-	public class Material : Object
+	public partial class Material : Object
 	{
 		internal readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		internal readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
@@ -29,7 +29,7 @@ namespace UnityEngine
 		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
 	}
 
-	public class Renderer : Component
+	public partial class Renderer : Component
 	{
 		public bool enabled = true;
 		public Material sharedMaterial;
@@ -49,24 +49,24 @@ namespace UnityEngine
 		}
 		bool ownMaterial;
 	}
-	public class MeshRenderer : Renderer { }
+	public partial class MeshRenderer : Renderer { }
 
-	public class MeshFilter : Component
+	public partial class MeshFilter : Component
 	{
 		public Mesh mesh;
 	}
 
-	public class GUITexture : Behaviour
+	public partial class GUITexture : Behaviour
 	{
 		public Texture texture;
 	}
 
-	public class GUIText : Behaviour
+	public partial class GUIText : Behaviour
 	{
 		public string text = string.Empty;
 	}
 
-	public class Camera : Behaviour
+	public partial class Camera : Behaviour
 	{
 		/// <summary>The active camera whose object is tagged or named MainCamera.</summary>
 		public static Camera main
@@ -80,7 +80,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Rigidbody : Component
+	public partial class Rigidbody : Component
 	{
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
@@ -88,14 +88,14 @@ namespace UnityEngine
 		public bool isKinematic;
 	}
 
-	public class AudioClip : Object
+	public partial class AudioClip : Object
 	{
 		/// <summary>Seconds; a placeholder clip is silent and one second long unless the start says otherwise.</summary>
 		public float length = 1f;
 	}
 
 	/// <summary>Plays nothing: isPlaying holds from Play until the clip's length of game time has passed.</summary>
-	public class AudioSource : Behaviour
+	public partial class AudioSource : Behaviour
 	{
 		public AudioClip clip;
 		public float volume = 1f;

@@ -8,7 +8,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public static class Time
+	public static partial class Time
 	{
 		static double now;
 		public static float timeScale = 1f;
@@ -30,7 +30,7 @@ namespace UnityEngine
 		Mouse0, Mouse1, Mouse2
 	}
 
-	public static class Input
+	public static partial class Input
 	{
 		static readonly HashSet<KeyCode> queued = new HashSet<KeyCode>();
 		static HashSet<KeyCode> down = new HashSet<KeyCode>();
@@ -66,7 +66,7 @@ namespace UnityEngine
 		}
 	}
 
-	public static class Application
+	public static partial class Application
 	{
 		internal static string dataFolder = Environment.GetEnvironmentVariable("GAME_DATA") ?? Path.Combine(Directory.GetCurrentDirectory(), "Data");
 		public static string dataPath { get { Directory.CreateDirectory(dataFolder); return dataFolder; } }
@@ -85,7 +85,7 @@ namespace UnityEngine
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 	}
 
-	public static class Debug
+	public static partial class Debug
 	{
 		public static void Log(object message)
 		{
@@ -128,7 +128,7 @@ namespace UnityEngine
 		}
 	}
 
-	public static class PlayerPrefs
+	public static partial class PlayerPrefs
 	{
 		internal static PrefsStore store = new PrefsStore(Application.dataFolder, "PlayerPrefs.json");
 		public static int GetInt(string key) { return GetInt(key, 0); }
@@ -145,7 +145,14 @@ namespace UnityEngine
 		public static void Save() { store.Save(); }
 	}
 
-	public static class Resources
+	/// <summary>A fixed 1280 x 720 screen.</summary>
+	public static partial class Screen
+	{
+		public static int width { get { return 1280; } }
+		public static int height { get { return 720; } }
+	}
+
+	public static partial class Resources
 	{
 		/// <summary>A prefab the start registered at path, else null.</summary>
 		public static Object Load(string path) { return UnityHost.LoadResource(path, null); }

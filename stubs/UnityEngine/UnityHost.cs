@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public static class UnityHost
+	public static partial class UnityHost
 	{
 		class Level
 		{
