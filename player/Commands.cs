@@ -187,6 +187,8 @@ public class Commands
 			return "mesh " + ((MeshFilter)c).mesh.name;
 		if (c is AudioSource && ((AudioSource)c).isPlaying)
 			return "playing " + (((AudioSource)c).clip != null ? ((AudioSource)c).clip.name : "");
+		if (c is ReplayController || c is ReplayController_)
+			return ReplayLevel.Describe(c);
 		return null;
 	}
 }

@@ -12,6 +12,7 @@ public static class Program
 	{
 		UnityHost.RegisterLevel("Boot", BootLevel.Build);
 		BootLevel.RegisterPrefabs();
+		UnityHost.RegisterNamedLevel("Replay", ReplayLevel.Build);
 	}
 
 	public static int Main(string[] args)

@@ -450,7 +450,6 @@ public class ReplayController : MonoBehaviour
 
 		dataCount = 0;
 
-        // Clears the wheel lists too, unlike ClearData.
         dataPosition.Clear();
         dataRotation.Clear();
 
@@ -609,6 +608,10 @@ public class ReplayController : MonoBehaviour
 		
 		dataPosition.Clear();
 		dataRotation.Clear();
+		wheelFLRotation.Clear();
+		wheelFRRotation.Clear();
+		wheelRLRotation.Clear();
+		wheelRRRotation.Clear();
 		dataTime.Clear();
 		dataKeyframe.Clear();
 	}
@@ -621,6 +624,10 @@ public class ReplayController : MonoBehaviour
 		dataPosition.Add(position);
 		dataRotation.Add(rotation);
 		
+		wheelFLRotation.Add(Quaternion.identity);
+		wheelFRRotation.Add(Quaternion.identity);
+		wheelRLRotation.Add(Quaternion.identity);
+		wheelRRRotation.Add(Quaternion.identity);
 		dataTime.Add(time);
 		
 		dataKeyframe.Add(keyframe);

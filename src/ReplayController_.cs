@@ -403,7 +403,7 @@ public class ReplayController_ : MonoBehaviour
     
     public snapShot GetSnapshot()
     {
-        snapShot targetSnapshot = new snapShot();
+        snapShot targetSnapshot = new snapShot(transform, rigidbody);
         return targetSnapshot;
     }
 

@@ -95,6 +95,7 @@ namespace UnityEngine
 		}
 		public static void LogWarning(object message) { Log("Warning: " + message); }
 		public static void LogError(object message) { Log("Error: " + message); }
+		public static void LogError(object message, Object context) { LogError(message); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}
 

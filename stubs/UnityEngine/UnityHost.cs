@@ -14,6 +14,7 @@ namespace UnityEngine
 		{
 			public string name;
 			public Action build;
+			public bool byNameOnly;
 		}
 		class Routine
 		{
@@ -47,7 +48,9 @@ namespace UnityEngine
 
 		// ---- host hooks: setup ----
 
-		public static void RegisterLevel(string name, Action build) { levels.Add(new Level { name = name, build = build }); }
+		public static void RegisterLevel(string name, Action build) { levels.Insert(LevelCount, new Level { name = name, build = build }); }
+		/// <summary>A level opened by name only, as an editor user opens a tool scene: it takes no numbered slot.</summary>
+		public static void RegisterNamedLevel(string name, Action build) { levels.Add(new Level { name = name, build = build, byNameOnly = true }); }
 		public static void RegisterPrefab(string path, Func<GameObject> build) { prefabBuilders[path] = build; }
 
 		/// <summary>Builds objects that stay assets (prefabs): they are not in the level and get no messages.</summary>
@@ -90,6 +93,8 @@ namespace UnityEngine
 			int index;
 			if (!int.TryParse(nameOrIndex, out index))
 				index = levels.FindIndex(l => l.name == nameOrIndex);
+			else if (index >= LevelCount)
+				index = -1;
 			LoadNow(index, nameOrIndex);
 		}
 
@@ -293,13 +298,13 @@ namespace UnityEngine
 
 		// ---- levels ----
 
-		internal static int LevelCount { get { return levels.Count; } }
+		internal static int LevelCount { get { return levels.Count(l => !l.byNameOnly); } }
 		internal static string LevelName(int index) { return index >= 0 && index < levels.Count ? levels[index].name : null; }
-		internal static int LevelIndex(string name) { return levels.FindIndex(l => l.name == name); }
+		internal static int LevelIndex(string name) { return levels.FindIndex(l => l.name == name && !l.byNameOnly); }
 
 		internal static void RequestLoad(int index, string asked)
 		{
-			if (index < 0 || index >= levels.Count)
+			if (index < 0 || index >= LevelCount)
 			{
 				Debug.LogError("Level '" + asked + "' couldn't be loaded: it is not built yet (no level of that index or name is registered).");
 				return;
