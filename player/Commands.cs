@@ -46,6 +46,20 @@ public class Commands
 				case "set":
 					Set(Arg(words, 1), string.Join(" ", words.Skip(2)));
 					break;
+				case "gui":
+					Press(line.Trim().Substring(words[0].Length).Trim());
+					break;
+				case "guitext":
+					GUI.Type(line.Trim().Substring(words[0].Length).Trim());
+					break;
+				case "guislider":
+					GUI.Slide(int.Parse(Arg(words, 1)), Number(Arg(words, 2)));
+					break;
+				case "mouse":
+					if (Arg(words, 2) != "down" && words[2] != "up")
+						throw new CommandException("mouse takes BUTTON down|up");
+					Input.QueueMouse(int.Parse(words[1]), words[2] == "down");
+					break;
 				default:
 					output.WriteLine("unknown command: " + words[0]);
 					return true;
@@ -67,7 +81,19 @@ public class Commands
 			return true;
 		}
 		UnityHost.RunFrames(1);
+		if (GUI.unused != null)
+			output.WriteLine(GUI.unused);
 		return true;
+	}
+
+	/// <summary>gui TEXT [#N]: presses the (Nth) button, toggle or label drawn with that text.</summary>
+	static void Press(string text)
+	{
+		int hash = text.LastIndexOf(" #"), ordinal;
+		if (hash >= 0 && int.TryParse(text.Substring(hash + 2), out ordinal))
+			GUI.Press(text.Substring(0, hash), ordinal);
+		else
+			GUI.Press(text, 1);
 	}
 
 	class CommandException : Exception
@@ -155,20 +181,28 @@ public class Commands
 			? new GameObject[] { Find(name) }
 			: UnityHost.SceneObjects().Where(g => g.transform.parent == null && g.activeSelf);
 		foreach (GameObject go in roots)
-			ShowTree(go, 0);
+			ShowTree(go, 0, name != null);
+		if (name == null && GUI.drawn.Count > 0)
+		{
+			output.WriteLine("gui:");
+			foreach (GuiItem item in GUI.drawn.Where(i => i.text.Length > 0 || i.kind != "box" && i.kind != "label"))
+				output.WriteLine(new string(' ', 2 + item.depth * 2) + item);
+		}
 		GoogleMobileAds.Api.BannerView banner = GoogleMobileAdsUnity.bannerView;
 		if (banner != null || GoogleMobileAdsUnity.logValue != string.Empty)
 			output.WriteLine("ads: banner " + (banner == null ? "none" : banner.destroyed ? "destroyed" : banner.shown ? "shown" : "hidden")
 				+ "; last answer: " + GoogleMobileAdsUnity.logValue);
 	}
 
-	void ShowTree(GameObject go, int depth)
+	void ShowTree(GameObject go, int depth, bool poses)
 	{
 		List<string> seen = go.GetComponents<Component>().Select(Describe).Where(s => s != null).ToList();
+		if (poses)
+			seen.Insert(0, "at " + go.transform.position + " turned " + go.transform.localEulerAngles);
 		output.WriteLine(new string(' ', depth * 2) + go.name + (seen.Count > 0 ? "  [" + string.Join("; ", seen) + "]" : ""));
 		foreach (Transform child in go.transform)
 			if (child.gameObject.activeSelf)
-				ShowTree(child.gameObject, depth + 1);
+				ShowTree(child.gameObject, depth + 1, poses);
 	}
 
 	/// <summary>What a player would see of a component, or null for nothing to see.</summary>
@@ -181,7 +215,7 @@ public class Commands
 		}
 		if (c is GUIText)
 			return ((GUIText)c).enabled ? "text \"" + ((GUIText)c).text + "\"" : null;
-		if (c is Renderer && ((Renderer)c).sharedMaterial != null)
+		if (c is Renderer && ((Renderer)c).enabled && ((Renderer)c).sharedMaterial != null)
 			return "material " + ((Renderer)c).sharedMaterial.name;
 		if (c is MeshFilter && ((MeshFilter)c).mesh != null)
 			return "mesh " + ((MeshFilter)c).mesh.name;

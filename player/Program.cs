@@ -12,6 +12,8 @@ public static class Program
 	{
 		UnityHost.RegisterLevel("Boot", BootLevel.Build);
 		BootLevel.RegisterPrefabs();
+		UnityHost.RegisterNamedLevel("Recorder", RecorderLevel.Build);
+		RecorderLevel.RegisterPrefabs();
 	}
 
 	public static int Main(string[] args)

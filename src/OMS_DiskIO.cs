@@ -698,9 +698,8 @@ public class OMS_DiskIO : MonoBehaviour
 		string[] fileItems;
         for (int i=0; i<fileList.Length; i++)
         {
-            // Paths are split on backslashes only, so the full path is shown in the list wherever
-            // that separator is not used.
-            fileItems =  fileList[i].Split('\\');
+            // Paths are split on either separator, so the list shows the file names only.
+            fileItems =  fileList[i].Split('\\', '/');
             filenameList.Add(fileItems[fileItems.Length-1]);
         }
     }

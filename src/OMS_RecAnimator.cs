@@ -1733,9 +1733,7 @@ public class OMS_RecAnimator : MonoBehaviour {
 		//Clear the filename list, strip the path(s) from each full filename, and add just the filename to the new quick list.
 		filenameList.Clear();
 		foreach(string file in fileList) {
-			// This splits only on backslashes, so the full path stays as the name where paths use
-			// forward slashes.
-			string[] splitNames = file.Split('\\');
+			string[] splitNames = file.Split('\\', '/');
 			filenameList.Add(splitNames[splitNames.Length-1]);
 		}
 	}

@@ -1670,10 +1670,12 @@ public class OMS_Recorder : MonoBehaviour
 		playbackMode = false;
 		dataCount = 0;
 		
-		// Wheel rotation lists are not cleared here, and AddDataPoint does not fill them, so after
-		// a load they no longer match the other lists by index.
 		dataPosition.Clear();
 		dataRotation.Clear();
+		wheelFLRotation.Clear();
+		wheelFRRotation.Clear();
+		wheelRLRotation.Clear();
+		wheelRRRotation.Clear();
 		dataTime.Clear();
 		dataKeyframe.Clear();
 	}
@@ -1684,13 +1686,17 @@ public class OMS_Recorder : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Appends one loaded sample; the caller must add points in time order and then call
-	/// SwitchToPlayMode.
+	/// Appends one loaded sample, its wheels at rest; the caller must add points in time order and
+	/// then call SwitchToPlayMode.
 	/// </summary>
 	public void AddDataPoint(Vector3 position, Quaternion rotation, float time, int keyframe)
 	{
 		dataPosition.Add(position);
 		dataRotation.Add(rotation);
+		wheelFLRotation.Add(Quaternion.identity);
+		wheelFRRotation.Add(Quaternion.identity);
+		wheelRLRotation.Add(Quaternion.identity);
+		wheelRRRotation.Add(Quaternion.identity);
 		dataTime.Add(time);
 		dataKeyframe.Add(keyframe);
 

@@ -340,7 +340,7 @@ public class OMS_Website : MonoBehaviour {
 			omsr.ClearData();
 			
 			// Process the logged data file
-			while((currentRecordNumber < numberOfRecords) && (parseError == false) && (errorStatus == false))
+			while((currentRecordNumber <= numberOfRecords) && (parseError == false) && (errorStatus == false))
 			{
 				// Check if the line is valid
 				if(analysedData[currentRecordNumber] != null)

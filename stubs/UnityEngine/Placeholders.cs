@@ -59,6 +59,7 @@ namespace UnityEngine
 	public partial class GUITexture : Behaviour
 	{
 		public Texture texture;
+		public Rect pixelInset;
 	}
 
 	public partial class GUIText : Behaviour

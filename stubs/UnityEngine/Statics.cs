@@ -71,7 +71,7 @@ namespace UnityEngine
 		internal static string dataFolder = Environment.GetEnvironmentVariable("GAME_DATA") ?? Path.Combine(Directory.GetCurrentDirectory(), "Data");
 		public static string dataPath { get { Directory.CreateDirectory(dataFolder); return dataFolder; } }
 		public static int loadedLevel { get { return UnityHost.loadedLevel; } }
-		public static string loadedLevelName { get { return UnityHost.LevelName(UnityHost.loadedLevel) ?? string.Empty; } }
+		public static string loadedLevelName { get { return UnityHost.LevelName(UnityHost.loadedLevel) ?? UnityHost.loadedNamedLevel ?? string.Empty; } }
 		public static void LoadLevel(int index) { UnityHost.RequestLoad(index, index.ToString()); }
 		public static void LoadLevel(string name) { UnityHost.RequestLoad(UnityHost.LevelIndex(name), name); }
 		public static bool CanStreamedLevelBeLoaded(int index) { return index >= 0 && index < UnityHost.LevelCount; }

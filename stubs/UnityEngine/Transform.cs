@@ -96,6 +96,7 @@ namespace UnityEngine
 			Vector3 s = lossyScale, local = Quaternion.Inverse(rotation) * (p - position);
 			return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
 		}
+		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 
 		public void Translate(Vector3 translation) { position += rotation * translation; }
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)

@@ -90,6 +90,8 @@ namespace UnityEngine
 			int index;
 			if (!int.TryParse(nameOrIndex, out index))
 				index = levels.FindIndex(l => l.name == nameOrIndex);
+			if (index < 0 && StartNamedLevel(nameOrIndex))
+				return;
 			LoadNow(index, nameOrIndex);
 		}
 
@@ -141,7 +143,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>The IMGUI pass, run after LateUpdate each frame.</summary>
-		internal static Action guiPass;
+		internal static Action guiPass = GuiPass;
 
 		// ---- objects ----
 
