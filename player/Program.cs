@@ -13,6 +13,8 @@ public static class Program
 		UnityHost.RegisterLevel("Boot", BootLevel.Build);
 		BootLevel.RegisterPrefabs();
 		UnityHost.RegisterNamedLevel("Replay", ReplayLevel.Build);
+		UnityHost.RegisterNamedLevel("Recorder", RecorderLevel.Build);
+		RecorderLevel.RegisterPrefabs();
 	}
 
 	public static int Main(string[] args)
