@@ -21,6 +21,8 @@ public static class BootLevel
 		data.guiSavingTexture = GuiTexture(root, "GuiSavingTexture", false);
 		data.guiSplashTexture = GuiTexture(root, "GuiSplashTexture", true);
 		data.garageRimCubemap = new Cubemap { name = "Cubemaps/Garage" };
+		data.musicVolume = 1f;
+		data.soundsVolume = 1f;
 		data.raceRimCubemap = new Cubemap { name = "Cubemaps/Race" };
 
 		data.vehicles = new Vehicle[]
@@ -54,7 +56,7 @@ public static class BootLevel
 		data.tracks[0].trainingTrack = true;
 		data.tracks[0].freerideMode = true;
 		data.tracks[3].inverseDirection = true;
-		data.tracks[4].onlyInPaidVersion = true;
+		data.tracks[3].onlyInPaidVersion = true;
 
 		data.championships = new Championship[]
 		{
@@ -71,6 +73,11 @@ public static class BootLevel
 				tracks = new Championship.Track[] { Stage(2, 40000), Stage(3, 45000), Stage(4, 50000), Stage(1, 40000) },
 			},
 		};
+
+		// The country of the player, kept across loads: the menu and the races read it.
+		GameObject country = new GameObject("CountryDetection");
+		country.AddComponent<CountryDetection>();
+		country.AddComponent<MakePeristent>();
 	}
 
 	static GUITexture GuiTexture(GameObject parent, string name, bool enabled)
@@ -130,17 +137,28 @@ public static class BootLevel
 		foreach (string id in new string[] { "coupe", "roadster", "gt" })
 		{
 			string path = "Cars/" + id;
-			UnityHost.RegisterPrefab(path, () => CarPrefab(id));
-			UnityHost.RegisterPrefab(path + "_Garage", () => CarPrefab(id + "_Garage"));
-			UnityHost.RegisterPrefab(path + "_cover", () => CarPrefab(id + "_cover"));
+			UnityHost.RegisterPrefab(path, () => CarPrefab(id, id));
+			UnityHost.RegisterPrefab(path + "_Garage", () => CarPrefab(id + "_Garage", id));
+			UnityHost.RegisterPrefab(path + "_cover", () => CarPrefab(id + "_cover", id));
 		}
 	}
 
-	static GameObject CarPrefab(string name)
+	static GameObject CarPrefab(string name, string id)
 	{
 		GameObject car = new GameObject(name);
-		car.AddComponent<Rigidbody>();
-		car.AddComponent<CarSpecs>().engine = "2.0 I4";
+		car.AddComponent<Rigidbody>().mass = id == "coupe" ? 1150 : id == "roadster" ? 1050 : 1400;
+		car.AddComponent<CarSpecs>().engine = id == "gt" ? "3.8 V6 twin turbo" : "2.0 I4";
+		// The engine and axle figures the physics package's inspector held for each car.
+		Drivetrain drivetrain = car.AddComponent<Drivetrain>();
+		drivetrain.axles = car.AddComponent<Axles>();
+		drivetrain.maxPower = id == "coupe" ? 180 : id == "roadster" ? 220 : 480;
+		drivetrain.maxPowerRPM = id == "gt" ? 6400 : 7000;
+		drivetrain.maxTorque = id == "coupe" ? 210 : id == "roadster" ? 240 : 600;
+		drivetrain.maxTorqueRPM = id == "gt" ? 3200 : 5000;
+		drivetrain.gearRatios = id == "gt" ? new float[] { -3.1f, 0, 3.9f, 2.3f, 1.6f, 1.2f, 1.0f, 0.8f } : new float[] { -3.4f, 0, 3.6f, 2.1f, 1.4f, 1.0f, 0.8f };
+		drivetrain.axles.rearAxle.differential = id == "coupe" ? Axle.DifferentialType.Open : Axle.DifferentialType.Limited_slip;
+		drivetrain.turboCharged = id == "gt";
+		drivetrain.maxTurboPressure = id == "gt" ? 1.2f : 0;
 		GameObject body = Child(car, "Body");
 		body.AddComponent<BodyWithSubstace>();
 		body.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = name + "_Body" };

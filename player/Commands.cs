@@ -38,8 +38,17 @@ public class Commands
 					Input.QueueKey((KeyCode)Enum.Parse(typeof(KeyCode), Arg(words, 1), true));
 					break;
 				case "axis":
-					Input.SetAxis(Arg(words, 1), Number(Arg(words, 2)));
+					Input.SetAxis(string.Join(" ", words.Skip(1).Take(words.Length - 2)), Number(Arg(words, Math.Max(2, words.Length - 1))));
 					break;
+				case "click":
+				case "press":
+				case "release":
+				case "drag":
+				case "check":
+				case "slide":
+				case "type":
+					Widget(words);
+					return true;
 				case "send":
 					Find(Arg(words, 1)).SendMessage(Arg(words, 2), words.Length > 3 ? Value(string.Join(" ", words.Skip(3))) : null, SendMessageOptions.DontRequireReceiver);
 					break;
@@ -82,9 +91,17 @@ public class Commands
 		return words[index];
 	}
 
+	/// <summary>An active object by name, or by a path of names from any active object.</summary>
 	static GameObject Find(string name)
 	{
 		GameObject go = GameObject.Find(name);
+		if (go == null && name.Contains("/"))
+		{
+			string[] path = name.Split(new char[] { '/' }, 2);
+			GameObject first = GameObject.Find(path[0]);
+			Transform t = first != null ? first.transform.Find(path[1]) : null;
+			go = t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
+		}
 		if (go == null)
 			throw new CommandException("no active object named " + name);
 		return go;
@@ -149,6 +166,73 @@ public class Commands
 			property.SetValue(component, converted);
 	}
 
+	bool fingerDown;
+
+	/// <summary>
+	/// The user's touch on an NGUI widget, delivered as NGUI does: a press is OnPress(true) with a
+	/// finger down, a release OnPress(false), a click both and then OnClick, a drag OnDrag(delta)
+	/// with the finger moving by delta for one frame; check clicks a checkbox whose state differs,
+	/// slide moves a slider, type sets a label's text (what NGUI's input field does). One frame runs.
+	/// </summary>
+	void Widget(string[] words)
+	{
+		GameObject go = Find(Arg(words, 1));
+		string rest = string.Join(" ", words.Skip(2));
+		Touch finger = new Touch { position = new Vector2(Screen.width / 2, Screen.height / 2), phase = TouchPhase.Began };
+		switch (words[0])
+		{
+			case "click":
+				go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				break;
+			case "press":
+				fingerDown = true;
+				Input.SetTouches(finger);
+				go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				break;
+			case "release":
+				fingerDown = false;
+				Input.SetTouches();
+				go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				break;
+			case "drag":
+				Vector2 delta = new Vector2(Number(Arg(words, 2)), Number(Arg(words, 3)));
+				finger.deltaPosition = delta;
+				finger.phase = TouchPhase.Moved;
+				Input.SetTouches(finger);
+				go.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+				UnityHost.RunFrames(1);
+				finger.deltaPosition = Vector2.zero;
+				finger.phase = TouchPhase.Stationary;
+				if (fingerDown)
+					Input.SetTouches(finger);
+				else
+					Input.SetTouches();
+				return;
+			case "check":
+				UICheckbox checkbox = go.GetComponent<UICheckbox>();
+				if (checkbox == null)
+					throw new CommandException(go.name + " is not a checkbox");
+				if (checkbox.isChecked != (Arg(words, 2) == "on"))
+					go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				break;
+			case "slide":
+				UISlider slider = go.GetComponent<UISlider>();
+				if (slider == null)
+					throw new CommandException(go.name + " is not a slider");
+				slider.sliderValue = Number(Arg(words, 2));
+				break;
+			case "type":
+				UILabel label = go.GetComponent<UILabel>();
+				if (label == null)
+					throw new CommandException(go.name + " is not a label");
+				label.text = rest;
+				break;
+		}
+		UnityHost.RunFrames(1);
+	}
+
 	void Show(string name)
 	{
 		IEnumerable<GameObject> roots = name != null
@@ -156,10 +240,14 @@ public class Commands
 			: UnityHost.SceneObjects().Where(g => g.transform.parent == null && g.activeSelf);
 		foreach (GameObject go in roots)
 			ShowTree(go, 0);
+		if (name != null)
+			return;
 		GoogleMobileAds.Api.BannerView banner = GoogleMobileAdsUnity.bannerView;
 		if (banner != null || GoogleMobileAdsUnity.logValue != string.Empty)
 			output.WriteLine("ads: banner " + (banner == null ? "none" : banner.destroyed ? "destroyed" : banner.shown ? "shown" : "hidden")
 				+ "; last answer: " + GoogleMobileAdsUnity.logValue);
+		if (AudioListener.volume != 1f || AudioListener.pause)
+			output.WriteLine("sounds: volume " + AudioListener.volume.ToString(CultureInfo.InvariantCulture) + (AudioListener.pause ? ", paused" : ""));
 	}
 
 	void ShowTree(GameObject go, int depth)
@@ -182,11 +270,30 @@ public class Commands
 		if (c is GUIText)
 			return ((GUIText)c).enabled ? "text \"" + ((GUIText)c).text + "\"" : null;
 		if (c is Renderer && ((Renderer)c).sharedMaterial != null)
-			return "material " + ((Renderer)c).sharedMaterial.name;
+		{
+			Material m = ((Renderer)c).sharedMaterial;
+			return "material " + m.name + (m.textures.ContainsKey("_MainTex") ? " texture " + m.textures["_MainTex"].name : "")
+				+ (m.colors.ContainsKey("_SpecColor") ? " reflecting " + m.colors["_SpecColor"] : "");
+		}
 		if (c is MeshFilter && ((MeshFilter)c).mesh != null)
 			return "mesh " + ((MeshFilter)c).mesh.name;
 		if (c is AudioSource && ((AudioSource)c).isPlaying)
-			return "playing " + (((AudioSource)c).clip != null ? ((AudioSource)c).clip.name : "");
+		{
+			AudioSource a = (AudioSource)c;
+			return "playing " + (a.clip != null ? a.clip.name : "") + (a.volume != 1f ? " at volume " + a.volume.ToString(CultureInfo.InvariantCulture) : "") + (a.mute ? " (muted)" : "");
+		}
+		if (c is UILabel)
+			return "label \"" + ((UILabel)c).text.Replace("\n", "\\n") + "\"";
+		if (c is UISprite)
+			return "sprite " + ((UISprite)c).spriteName + (((UISprite)c).color != Color.white ? " " + ((UISprite)c).color : "");
+		if (c is UICheckbox)
+			return (((UICheckbox)c).isChecked ? "checked" : "unchecked") + (((UICheckbox)c).enabled ? "" : " (disabled)");
+		if (c is UISlider)
+			return "slider " + ((UISlider)c).sliderValue.ToString("0.00", CultureInfo.InvariantCulture);
+		if (c is Camera && ((Camera)c).enabled)
+			return "camera at " + c.transform.position + ", turned " + c.transform.eulerAngles;
+		if (c is WellFired.USSequencer)
+			return ((WellFired.USSequencer)c).IsPlaying ? "sequence playing" : "sequence stopped";
 		return null;
 	}
 }

@@ -11,6 +11,7 @@ public static class Program
 	public static void Register()
 	{
 		UnityHost.RegisterLevel("Boot", BootLevel.Build);
+		UnityHost.RegisterLevel("Menu", MenuLevel.Build);
 		BootLevel.RegisterPrefabs();
 	}
 

@@ -1994,7 +1994,9 @@ public class MenuManager : MonoBehaviour
 		for(int i = 0; i < persistentData.vehicles.Length; i++)
 		{
 			PlayerPrefsObscured.SetInt("vehicle_" + i + "_selectedBodyColor", persistentData.vehicles[i].selectedBodyColor);
-			PlayerPrefsObscured.SetInt("vehicle_" + i + "_selectedRim", persistentData.vehicles[i].selectedRim);
+			// The selected rim is kept by its catalogue index too, since ownedRims is rebuilt in
+			// catalogue order on load.
+			PlayerPrefsObscured.SetInt("vehicle_" + i + "_selectedRim", persistentData.vehicles[i].ownedRims[persistentData.vehicles[i].selectedRim].indexRim);
 			
 			for(int j = 0; j < persistentData.vehicles[i].ownedRims.Length; j++)
 			{
@@ -2303,8 +2305,10 @@ public class MenuManager : MonoBehaviour
 	{
 		championshipName.text = persistentData.championships[index].name + " Championship";
 		Championship.Track tempTrack;
+		HideChampionshipClones();
 
-		// There are only 4 race clones, so a championship may hold at most 4 tracks.
+		// There are only 4 race clones, so a championship may hold at most 4 tracks; the ones it
+		// does not use stay hidden.
 		for(i = 0; i <persistentData.championships[index].tracks.Length; i++)
 		{
 			tempTrack = persistentData.championships[index].tracks[i];
@@ -2360,7 +2364,7 @@ public class MenuManager : MonoBehaviour
 			// Stored selections default to 0, so a first run selects body color 0 and the first
 			// owned rim.
 			persistentData.vehicles[indexC].selectedBodyColor = PlayerPrefsObscured.GetInt("vehicle_" + indexC + "_selectedBodyColor", 0);
-			persistentData.vehicles[indexC].selectedRim = PlayerPrefsObscured.GetInt("vehicle_" + indexC + "_selectedRim", 0);
+			persistentData.vehicles[indexC].selectedRim = 0;
 
 			for(indexRim = 0; indexRim < persistentData.rims.Length; indexRim++)
 			{
@@ -2387,6 +2391,15 @@ public class MenuManager : MonoBehaviour
 						newOwnedRim.selectedRimColor = PlayerPrefsObscured.GetInt("vehicle_" + indexC + "_indexRim_" + indexRim + "_selectedRimColor", 0);
 		                persistentData.vehicles[indexC].ownedRims = AddItemToArray(persistentData.vehicles[indexC].ownedRims, newOwnedRim);
 					}
+				}
+			}
+			
+			// The stored selected rim is a catalogue index: select its place in ownedRims.
+			for(i = 0; i < persistentData.vehicles[indexC].ownedRims.Length; i++)
+			{
+				if(persistentData.vehicles[indexC].ownedRims[i].indexRim == PlayerPrefsObscured.GetInt("vehicle_" + indexC + "_selectedRim", 0))
+				{
+					persistentData.vehicles[indexC].selectedRim = i;
 				}
 			}
 		}

@@ -54,6 +54,8 @@ namespace UnityEngine
 			down = new HashSet<KeyCode>();
 			up = new HashSet<KeyCode>();
 			axes.Clear();
+			touches = new Touch[0];
+			pointer = Vector3.zero;
 		}
 
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }

@@ -80,6 +80,8 @@ namespace UnityEngine
 			quitRequested = false;
 			Time.Reset();
 			Input.Reset();
+			AudioListener.volume = 1f;
+			AudioListener.pause = false;
 			Application.dataFolder = dataFolder;
 			PlayerPrefs.store = new PrefsStore(dataFolder, "PlayerPrefs.json");
 		}

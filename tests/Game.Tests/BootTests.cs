@@ -9,14 +9,13 @@ public class BootTests : GameTest
 	[Fact]
 	public void StartKeepsTheDataAndMovesOnToTheMenu()
 	{
-		UnityHost.RegisterLevel("Next", () => new GameObject("NextLevelObject"));
 		PersistentData data = Find<PersistentData>();
 		Assert.Equal("Textures/Splash", data.guiSplashTexture.texture.name);
 
 		UnityHost.RunFrames(1);
 		Assert.Equal(1, Application.loadedLevel);
 		Assert.Same(data, Find<PersistentData>());
-		Assert.NotNull(GameObject.Find("NextLevelObject"));
+		Assert.NotNull(Find<MenuManager>());
 		Assert.Equal(500, (int)data.cash);
 		string name = PlayerPrefs.GetString("playerName");
 		Assert.Matches("^Drifter_[0-9]+$", name);
@@ -31,6 +30,9 @@ public class BootTests : GameTest
 	[Fact]
 	public void WithoutTheMenuLevelTheLoadIsReported()
 	{
+		UnityHost.Reset(dataFolder);
+		UnityHost.RegisterLevel("Boot", BootLevel.Build);
+		UnityHost.StartLevel("Boot");
 		UnityHost.RunFrames(2);
 		Assert.Equal(0, Application.loadedLevel);
 		Assert.Contains(UnityHost.log, l => l.Contains("Level '1' couldn't be loaded"));
