@@ -383,10 +383,11 @@ public class MenuManager : MonoBehaviour
 		lockedPanel.SetActive(false);
 		
 		// LOAD PROFILES
+		// The vehicles come first: the profile's car cards and count show the owned cars.
 		if(loadProfiles)
 		{
-			LoadPlayerProfile();
 			LoadVehiclesProfile();
+			LoadPlayerProfile();
 		}
 
 		// SELECT DEFAULT TRACK
