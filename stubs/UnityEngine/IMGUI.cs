@@ -363,6 +363,10 @@ namespace UnityEngine
 		{
 			mouseButton = button;
 			mouseDown = down;
+			if (down)
+				heldButtons.Add(button);
+			else
+				heldButtons.Remove(button);
 		}
 
 		public static bool GetMouseButtonDown(int button) { return mouseDown && mouseButton == button; }

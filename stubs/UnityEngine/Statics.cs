@@ -26,8 +26,7 @@ namespace UnityEngine
 		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
 		UpArrow, DownArrow, RightArrow, LeftArrow,
 		F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-		Mouse0, Mouse1, Mouse2
+		RightShift, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt
 	}
 
 	public static partial class Input
@@ -54,6 +53,10 @@ namespace UnityEngine
 			down = new HashSet<KeyCode>();
 			up = new HashSet<KeyCode>();
 			axes.Clear();
+			touches = new Touch[0];
+			pointer = Vector3.zero;
+			heldButtons.Clear();
+			mouseButton = -1;
 		}
 
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }

@@ -81,6 +81,8 @@ namespace UnityEngine
 			quitRequested = false;
 			Time.Reset();
 			Input.Reset();
+			AudioListener.volume = 1f;
+			AudioListener.pause = false;
 			Application.dataFolder = dataFolder;
 			PlayerPrefs.store = new PrefsStore(dataFolder, "PlayerPrefs.json");
 		}
