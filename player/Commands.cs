@@ -280,6 +280,8 @@ public class Commands
 				+ "; last answer: " + GoogleMobileAdsUnity.logValue);
 		if (AudioListener.volume != 1f || AudioListener.pause)
 			output.WriteLine("sounds: volume " + AudioListener.volume.ToString(CultureInfo.InvariantCulture) + (AudioListener.pause ? ", paused" : ""));
+		if (QualitySettings.masterTextureLimit != 0)
+			output.WriteLine("textures: masterTextureLimit " + QualitySettings.masterTextureLimit);
 	}
 
 	void ShowTree(GameObject go, int depth, bool poses)

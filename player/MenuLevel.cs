@@ -12,6 +12,8 @@ public static class MenuLevel
 
 	public static void Build()
 	{
+		// The options screen wakes first: it loads the stored options before any other script reads them
+		OptionsManager optionsManager = new GameObject("OptionsManager").AddComponent<OptionsManager>();
 		manager = new GameObject("MenuManager");
 		MenuManager menu = manager.AddComponent<MenuManager>();
 
@@ -81,11 +83,28 @@ public static class MenuLevel
 		}
 		Opener("ProfileCloseButton", profile, profile, false);
 
-		// OPTIONS: the volume sliders preview, cancel puts the saved volumes back
-		Slider("MusicVolumeSlider", options, "OnSliderMusicVolumeChange");
-		Slider("SoundsVolumeSlider", options, "OnSliderSoundsVolumeChange");
+		// OPTIONS: OptionsManager's sliders and checkbox pairs; the volume sliders preview, cancel puts
+		// the saved volumes back, OK (pointed at OptionsManager by SetOkButtonOptionsMenu) saves
+		optionsManager.steerSensivitySld = Slider("SteerSensivitySlider", options, null);
+		optionsManager.difficultySld = Slider("DifficultySlider", options, null);
+		optionsManager.musicVolumeSld = Slider("MusicVolumeSlider", options, "OnSliderMusicVolumeChange");
+		optionsManager.soundsVolumeSld = Slider("SoundsVolumeSlider", options, "OnSliderSoundsVolumeChange");
+		Pair(options, "Units", "UnitKmh", "UnitMph", out optionsManager.UnitKmhChk, out optionsManager.UnitMphChk);
+		Pair(options, "Leaderboard", "LeaderboardLocal", "LeaderboardOnline", out optionsManager.leaderboardLocalChk, out optionsManager.leaderboardOnlineChk);
+		Pair(options, "AutoSubmitScore", "AutoSubmitScoreOn", "AutoSubmitScoreOff", out optionsManager.autoSubmitScoreOnChk, out optionsManager.autoSubmitScoreOffChk);
+		Pair(options, "Transmission", "TransmissionAutomatic", "TransmissionManual", out optionsManager.transmissionAutomaticChk, out optionsManager.transmissionManualChk);
+		Pair(options, "Throttle", "ThrottleButton", "ThrottleSlider", out optionsManager.throttleButtonChk, out optionsManager.throttleSliderChk);
+		Pair(options, "Steer", "SteerButtons", "SteerTilt", out optionsManager.steerButtonsChk, out optionsManager.steerTiltChk);
+		Pair(options, "SteerAssist", "SteerAssistOn", "SteerAssistOff", out optionsManager.steerAssistOnChk, out optionsManager.steerAssistOffChk);
+		Pair(options, "Music", "MusicOn", "MusicOff", out optionsManager.musicOnChk, out optionsManager.musicOffChk);
+		Pair(options, "TextureQuality", "TextureHighQuality", "TextureLowQuality", out optionsManager.textureHighQualityChk, out optionsManager.textureLowQualityChk);
+		Pair(options, "AntiAlias", "AntiAliasOn", "AntiAliasOff", out optionsManager.antiAliasOnChk, out optionsManager.antiAliasOffChk);
+		Pair(options, "SlowMotion", "SlowMotionOn", "SlowMotionOff", out optionsManager.slowMotionOnChk, out optionsManager.slowMotionOffChk);
+		Pair(options, "Shadows", "ShadowsOn", "ShadowsOff", out optionsManager.shadowsOnChk, out optionsManager.shadowsOffChk);
 		Message(Opener("OptionsCancelButton", options, options, false), manager, "OnCancelVolumeChange", UIButtonMessage.Trigger.OnClick);
-		Opener("OptionsOkButton", options, options, false);
+		GameObject optionsOk = Opener("OptionsOkButton", options, options, false);
+		Message(optionsOk, null, "SaveOptions", UIButtonMessage.Trigger.OnClick);
+		optionsOk.AddComponent<SetOkButtonOptionsMenu>();
 
 		// SELECTION: arrows, the select (next) button, back, and the car buttons
 		GameObject select = menu.selectMenu = Node("SelectMenu", root);
@@ -246,11 +265,20 @@ public static class MenuLevel
 		return checkbox;
 	}
 
-	static void Slider(string name, GameObject parent, string function)
+	/// <summary>An option's two checkboxes under one radio root, so checking one clears the other.</summary>
+	static void Pair(GameObject panel, string option, string first, string second, out UICheckbox firstCheckbox, out UICheckbox secondCheckbox)
+	{
+		GameObject group = Node(option, panel);
+		firstCheckbox = Checkbox(first + "Checkbox", group, group, false);
+		secondCheckbox = Checkbox(second + "Checkbox", group, group, false);
+	}
+
+	static UISlider Slider(string name, GameObject parent, string function)
 	{
 		UISlider slider = Node(name, parent).AddComponent<UISlider>();
 		slider.eventReceiver = manager;
 		slider.functionName = function;
+		return slider;
 	}
 
 	static AudioSource Music(string name, string clip, float seconds)
