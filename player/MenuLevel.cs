@@ -152,7 +152,8 @@ public static class MenuLevel
 		Button("ExitButton", menu.exitPanel, "ExitApplication");
 		Opener("ExitCancelButton", menu.exitPanel, menu.exitPanel, false);
 
-		// LEADERBOARD: the widgets MenuManager reads (its buttons come with the leaderboard's behaviour)
+		// LEADERBOARD: the widgets MenuManager reads; the main menu's button opens it, its arrows
+		// browse tracks and pages, its flags pick the country, and closing it brings the banner back
 		menu.LeaderboardPanel = Node("LeaderboardPanel", root, false);
 		GameObject rows = Grid("LeaderboardGrid", menu.LeaderboardPanel, UIGrid.Arrangement.Vertical).gameObject;
 		GameObject row = Node("referenceEntry", rows);
@@ -172,7 +173,23 @@ public static class MenuLevel
 		menu.leaderboardError = Node("LeaderboardError", root, false);
 		Label("LeaderboardErrorMessage", menu.leaderboardError, "The leaderboard could not be reached");
 		Opener("LeaderboardErrorCloseButton", menu.leaderboardError, menu.leaderboardError, false);
+		Button("LeaderboardButton", initial, "ShowAndRenderLeaderboard");
+		Button("LeadLeftArrow", menu.LeaderboardPanel, "OnLeftTrackClick");
+		Button("LeadRightArrow", menu.LeaderboardPanel, "OnRightTrackClick");
+		Button("PreviousPageButton", menu.LeaderboardPanel, "OnPreviousPageLeadTrackClick");
+		Button("NextPageButton", menu.LeaderboardPanel, "OnNextPageLeadTrackClick");
+		Message(Button("LeaderboardCloseButton", menu.LeaderboardPanel, "CloseLeaderboardPanel"), manager, "ShowAdMobBanner", UIButtonMessage.Trigger.OnClick);
+		GameObject leadCountries = Node("LeaderboardCountries", menu.LeaderboardPanel);
+		foreach (string code in new string[] { "DE", "ES", "FR", "GB", "IT", "JP", "US", "BR" })
+		{
+			GameObject entry = Node("LeadCountry_" + code, leadCountries);
+			Button("LeadFlag_" + code, entry, "OnFlagClick").AddComponent<UISprite>().spriteName = code;
+			Label("LeadName_" + code, entry, countryData.GetCountryName(code));
+		}
 		menu.SubmitScorePanel = Node("SubmitScorePanel", root, false);
+		Label("SubmitScoreMessage", menu.SubmitScorePanel, "Submit your score to the leaderboard?");
+		Message(Opener("SubmitButton", menu.SubmitScorePanel, menu.SubmitScorePanel, false), manager, "SubmitScore", UIButtonMessage.Trigger.OnClick);
+		Opener("SubmitCancelButton", menu.SubmitScorePanel, menu.SubmitScorePanel, false);
 	}
 
 	static GameObject Node(string name, GameObject parent, bool active = true)

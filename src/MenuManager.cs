@@ -828,7 +828,17 @@ public class MenuManager : MonoBehaviour
 	public void LoadLocalLeaderboard()
 	{
 		loading = true;
-		
+		ReadLocalLeaderboard();
+		RenderListLeaderboard(playersLocalScore);
+		loading = false;
+	}
+	
+	/// <summary>
+	/// Fills the score cache from the stored keys, or refreshes it in place. A save reads them
+	/// first too, so the stored scores are kept when it rewrites every key.
+	/// </summary>
+	private void ReadLocalLeaderboard()
+	{
 		if(playersLocalScore.Count == 0)
 		{
 			// This reads keys playerName0, playerName1, … until the first empty name. The saved
@@ -869,15 +879,12 @@ public class MenuManager : MonoBehaviour
 				playersLocalScore[i] = playerLocalScore;
 			}
 		}
-		
-		RenderListLeaderboard(playersLocalScore);
-		
-		loading = false;
 	}
 	
 	public void SaveLocalLeaderboard()
 	{
 		saving = true;
+		ReadLocalLeaderboard();
 		
 		PlayerLocalScore playerLocalScore;
 		

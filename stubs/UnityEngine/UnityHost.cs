@@ -65,6 +65,10 @@ namespace UnityEngine
 			prefabBuilders.Clear();
 			prefabs.Clear();
 			placeholders.Clear();
+			// The objects of the run before are gone (a static reference to one reads as null).
+			foreach (GameObject go in objects)
+				foreach (Object o in go.components.Cast<Object>().Append(go))
+					o.destroyed = true;
 			objects = new List<GameObject>();
 			routines = new List<Routine>();
 			destroyQueue.Clear();
