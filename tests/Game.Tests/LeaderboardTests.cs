@@ -143,9 +143,9 @@ public class LeaderboardTests : GameTest
 	{
 		Open();
 		data.submitScore = true;
-		data.autoSubmitScore = false;
 		data.showLeaderBoardOnLevelLoad = true;
-		data.leaderboardOnlineWorld = false;
+		CodeStage.AntiCheat.PlayerPrefsObscured.SetString("autoSubmitScore", "false");
+		CodeStage.AntiCheat.PlayerPrefsObscured.SetString("leaderboardOnline", "false");
 		data.selectedTrack = 2;
 		data.tracks[2].points = 4200;
 		Application.LoadLevel(1);
@@ -157,7 +157,7 @@ public class LeaderboardTests : GameTest
 		Assert.Equal("Canyon", menu.selectionNameLabel.text);
 		Assert.Equal("1 Ayrton CarIcon_Coupe 02:00 4200 FR " + Today(), Row(1));
 
-		data.autoSubmitScore = true;
+		CodeStage.AntiCheat.PlayerPrefsObscured.SetString("autoSubmitScore", "true");
 		data.tracks[2].points = 4300;
 		Application.LoadLevel(1);
 		Open();
