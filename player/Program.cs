@@ -16,6 +16,7 @@ public static class Program
 		UnityHost.RegisterNamedLevel("Replay", ReplayLevel.Build);
 		UnityHost.RegisterNamedLevel("Recorder", RecorderLevel.Build);
 		RecorderLevel.RegisterPrefabs();
+		UnityHost.RegisterNamedLevel("Mixer", MixerLevel.Build);
 	}
 
 	public static int Main(string[] args)

@@ -80,7 +80,7 @@ public static class RecorderLevel
 		return arrow;
 	}
 
-	static GameObject Car(string name)
+	internal static GameObject Car(string name)
 	{
 		GameObject car = new GameObject(name);
 		Child(car, Solid("Body", name + "_Body"));
@@ -92,7 +92,7 @@ public static class RecorderLevel
 		return car;
 	}
 
-	static GameObject Wheel(GameObject car, int index) { return car.transform.Find(wheels[index]).gameObject; }
+	internal static GameObject Wheel(GameObject car, int index) { return car.transform.Find(wheels[index]).gameObject; }
 
 	static GameObject Solid(string name, string material)
 	{

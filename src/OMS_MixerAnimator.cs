@@ -432,6 +432,7 @@ public class OMS_MixerAnimator : MonoBehaviour
 
 
 
+        GUI.enabled = true;
         if (promptToSave)
         {
             GUI.Box(new Rect(Screen.width / 2 - 142, 150, 318, 56), string.Empty);

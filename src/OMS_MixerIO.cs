@@ -474,8 +474,8 @@ public class OMS_MixerIO : MonoBehaviour {
 		if (CheckDataFolderPath(dataFolderPath)) {
 			if (mode == 0) {
 				SaveFile(dataFolderPath, filename);
-				// The mixer's SaveAll receives the session ID stored in the field, which reflects
-				// the last CreateSessionID call and not a reused file's ID.
+				// The mixer's SaveAll receives the session ID stored in the field: the last
+				// CreateSessionID call's, or that of the session last loaded.
 				SaveAll(mixerFilename);
 			}
 			else {
@@ -585,6 +585,7 @@ public class OMS_MixerIO : MonoBehaviour {
 				parsedFilename[1] = parsedFilename[1].Replace("Session", string.Empty);
 				parsedFilename[1] = parsedFilename[1].Replace("session", string.Empty);
 				if (Int32.TryParse(parsedFilename[1], out tmpSessionID)) {
+						sessionID = tmpSessionID;
 						OMS_Mixer mixer = GetComponent<OMS_Mixer>();
 						if (mixer != null) {
 						if (mixer.enabled) {
@@ -615,10 +616,9 @@ public class OMS_MixerIO : MonoBehaviour {
 		scrollPosition = Vector2.zero;
 		filenameList.Clear();
 		for (int i=0; i<fileList.Length; i++) {
-			// Splits on backslash only, which matches the separator that Directory.GetFiles
-			// returns on Windows. The counter and ID files are hidden from the list so they cannot
-			// be opened as sessions.
-			parsedPath = fileList[i].Split(new char[] {'\\'});
+			// Splits on either separator, so the list shows the file names only. The counter and ID
+			// files are hidden from the list so they cannot be opened as sessions.
+			parsedPath = fileList[i].Split(new char[] {'\\', '/'});
 			tmpFilename = parsedPath[parsedPath.Length-1];
 			if (tmpFilename != "sessionID.txt" ) {
 			if (tmpFilename != "mixerFileID.txt") {
@@ -758,6 +758,7 @@ public class OMS_MixerIO : MonoBehaviour {
 	void SaveSelectedFile() {
 		showFileDialogWindow = false;
 		SaveFile(dlgFullPath, dlgFilename);
+		SaveAll(mixerFilename);
 	}
 
 	void OpenFileSelected() {
