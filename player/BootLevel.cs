@@ -159,6 +159,18 @@ public static class BootLevel
 		drivetrain.axles.rearAxle.differential = id == "coupe" ? Axle.DifferentialType.Open : Axle.DifferentialType.Limited_slip;
 		drivetrain.turboCharged = id == "gt";
 		drivetrain.maxTurboPressure = id == "gt" ? 1.2f : 0;
+		// The car's physics (its controller, drift scoring, cameras, body collider) and the race's helpers on it.
+		car.AddComponent<CarDynamics>().carController = car.AddComponent<CarController>();
+		car.AddComponent<PointsManager>();
+		car.AddComponent<CarCameras>();
+		car.AddComponent<BoxCollider>();
+		car.AddComponent<WrongDirectionChecker>();
+		SparkManager sparks = car.AddComponent<SparkManager>();
+		sparks.leftSparkles = Child(car, "LeftSparks").AddComponent<ParticleSystem>();
+		sparks.rightSparkles = Child(car, "RightSparks").AddComponent<ParticleSystem>();
+		sparks.leftSparkles.transform.localPosition = new Vector3(-0.9f, 0.4f, 0);
+		sparks.rightSparkles.transform.localPosition = new Vector3(0.9f, 0.4f, 0);
+		drivetrain.axles.allWheels = new Wheel[4];
 		GameObject body = Child(car, "Body");
 		body.AddComponent<BodyWithSubstace>();
 		body.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = name + "_Body" };
@@ -174,6 +186,8 @@ public static class BootLevel
 			GameObject model = Child(wheel, "Model");
 			model.AddComponent<MeshFilter>();
 			model.AddComponent<MeshRenderer>();
+			drivetrain.axles.allWheels[i] = wheel.AddComponent<Wheel>();
+			drivetrain.axles.allWheels[i].caliperModel = Child(wheel, "Caliper");
 		}
 		return car;
 	}

@@ -69,6 +69,14 @@ public class Commands
 						throw new CommandException("mouse takes BUTTON down|up");
 					Input.QueueMouse(int.Parse(words[1]), words[2] == "down");
 					break;
+				case "trigger":
+					if (Arg(words, 2) != "enter" && words[2] != "exit")
+						throw new CommandException("trigger takes NAME enter|exit");
+					Find(words[1]).SendMessage(words[2] == "enter" ? "OnTriggerEnter" : "OnTriggerExit", SendMessageOptions.DontRequireReceiver);
+					break;
+				case "collide":
+					Collide(words);
+					break;
 				default:
 					output.WriteLine("unknown command: " + words[0]);
 					return true;
@@ -190,6 +198,26 @@ public class Commands
 			field.SetValue(component, converted);
 		else
 			property.SetValue(component, converted);
+	}
+
+	/// <summary>
+	/// collide NAME enter|stay|exit OTHER [POINT NORMAL [VELOCITY]]: NAME touches OTHER's collider at the
+	/// world point POINT with the contact normal NORMAL, OTHER moving at VELOCITY relative to it (x,y,z each).
+	/// </summary>
+	static void Collide(string[] words)
+	{
+		string phase = Arg(words, 2);
+		if (phase != "enter" && phase != "stay" && phase != "exit")
+			throw new CommandException("collide takes NAME enter|stay|exit OTHER [POINT NORMAL [VELOCITY]]");
+		GameObject go = Find(words[1]);
+		Collision collision = new Collision { collider = Find(Arg(words, 3)).GetComponent<Collider>() };
+		if (collision.collider == null)
+			throw new CommandException(words[3] + " has no collider");
+		if (words.Length > 4)
+			collision.contacts = new ContactPoint[] { new ContactPoint { point = Vector(words[4]), normal = Vector(Arg(words, 5)) } };
+		if (words.Length > 6)
+			collision.relativeVelocity = Vector(words[6]);
+		go.SendMessage("OnCollision" + char.ToUpper(phase[0]) + phase.Substring(1), collision, SendMessageOptions.DontRequireReceiver);
 	}
 
 	bool fingerDown;
@@ -316,6 +344,10 @@ public class Commands
 			AudioSource a = (AudioSource)c;
 			return "playing " + (a.clip != null ? a.clip.name : "") + (a.volume != 1f ? " at volume " + a.volume.ToString(CultureInfo.InvariantCulture) : "") + (a.mute ? " (muted)" : "");
 		}
+		if (c is AudioSource && ((AudioSource)c).oneShots > 0)
+			return "played " + ((AudioSource)c).oneShots + " times";
+		if (c is ParticleSystem)
+			return "particles " + (((ParticleSystem)c).isPlaying ? "playing " : "stopped ") + ((ParticleSystem)c).startColor;
 		if (c is ReplayController || c is ReplayController_)
 			return ReplayLevel.Describe(c);
 		if (c is UILabel)

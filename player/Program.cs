@@ -12,6 +12,7 @@ public static class Program
 	{
 		UnityHost.RegisterLevel("Boot", BootLevel.Build);
 		UnityHost.RegisterLevel("Menu", MenuLevel.Build);
+		RaceLevel.Register();
 		BootLevel.RegisterPrefabs();
 		UnityHost.RegisterNamedLevel("Replay", ReplayLevel.Build);
 		UnityHost.RegisterNamedLevel("Recorder", RecorderLevel.Build);

@@ -204,13 +204,11 @@ public class RaceAudioManager : MonoBehaviour {
 					}
 				}
 				if (!backgroundMusicSource.isPlaying){
-					// All tracks have played; with looping on, the last track is replayed rather
-					// than returning to the first.
+					// All tracks have played; with looping on, the playlist starts again from the
+					// first.
 					if (i == backgroundMusic.Length){
 						if( loopBackgroundMusic){
-							// PlayMusic increments i afterwards, so i returns to Length and this
-							// branch runs again when the track ends.
-							i = backgroundMusic.Length-1;
+							i = 0;
 							PlayMusic ();
 						}
 						

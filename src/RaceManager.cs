@@ -84,6 +84,9 @@ public class RaceManager : MonoBehaviour {
 		persistentData.guiLoadingTexture.gameObject.SetActive(false);
 		persistentData.guiSavingTexture.gameObject.SetActive(false);
 		
+		// RESUME TIME AND SOUND, PAUSED WHEN A RACE WAS PAUSED, RESTARTED OR LEFT
+		DisablePauseMode();
+		
 		Resources.UnloadUnusedAssets();
 		Init();
 	}

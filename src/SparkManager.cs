@@ -48,8 +48,8 @@ public class SparkManager : MonoBehaviour
 		//Gets the contact point in local space
 		Vector3 relativeContactPoint = transform.InverseTransformPoint( collInfo.contacts[0].point);
 		
-   		// The right side triggers for any material. The left side also requires the wall material.
-   		if(relativeContactPoint.x > 0.5f)
+   		// Either side lights only against the wall material.
+   		if(collInfo.collider.sharedMaterial == wallMaterial && relativeContactPoint.x > 0.5f)
    		{
    			rightSparklesOn = true;
    		}

@@ -12,6 +12,12 @@ public class UIWidget : MonoBehaviour
 public class UILabel : UIWidget
 {
 	public string text = string.Empty;
+
+	/// <summary>The printed text's size in line heights: its widest line (a glyph half a line wide) by its lines.</summary>
+	public Vector2 relativeSize
+	{
+		get { string[] lines = text.Split('\n'); return new Vector2(System.Linq.Enumerable.Max(lines, l => l.Length) * 0.5f, lines.Length); }
+	}
 }
 
 public class UISprite : UIWidget

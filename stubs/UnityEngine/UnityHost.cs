@@ -65,6 +65,9 @@ namespace UnityEngine
 			prefabBuilders.Clear();
 			prefabs.Clear();
 			placeholders.Clear();
+			// The last run's objects read as destroyed, as they would be once that program ended.
+			foreach (GameObject go in objects)
+				go.destroyed = true;
 			objects = new List<GameObject>();
 			routines = new List<Routine>();
 			destroyQueue.Clear();

@@ -28,6 +28,7 @@ public class Drivetrain : MonoBehaviour
 public class Axles : MonoBehaviour
 {
 	public Axle rearAxle = new Axle();
+	public Wheel[] allWheels = new Wheel[0];
 }
 
 [Serializable]

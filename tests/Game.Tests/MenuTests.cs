@@ -114,11 +114,14 @@ public class MenuTests : GameTest
 
 		Run("check FreerideCheckbox on", "click SelectButton");
 		Assert.Equal("Select Car", Label("SelectLabel"));
-		Run("click SelectButton");
+		// The loading image shows until the race level, loaded at the end of the frame, takes over.
+		Active("SelectButton").SendMessage("OnPress", true);
+		Active("SelectButton").SendMessage("OnPress", false);
+		Assert.StartsWith("Textures/Loading", data.guiSplashTexture.texture.name);
+		UnityHost.RunFrames(1);
 		Assert.Equal(3, Application.loadedLevel);
 		Assert.True(data.tracks[1].freerideMode);
 		Assert.False(data.careerMode);
-		Assert.StartsWith("Textures/Loading", data.guiSplashTexture.texture.name);
 	}
 
 	[Fact]
