@@ -219,21 +219,21 @@ public static class MenuLevel
 		return go;
 	}
 
-	static UILabel Label(string name, GameObject parent, string text = "")
+	internal static UILabel Label(string name, GameObject parent, string text = "")
 	{
 		UILabel label = Node(name, parent).AddComponent<UILabel>();
 		label.text = text;
 		return label;
 	}
 
-	static UISprite Sprite(string name, GameObject parent, string spriteName)
+	internal static UISprite Sprite(string name, GameObject parent, string spriteName)
 	{
 		UISprite sprite = Node(name, parent).AddComponent<UISprite>();
 		sprite.spriteName = spriteName;
 		return sprite;
 	}
 
-	static void Message(GameObject go, GameObject target, string function, UIButtonMessage.Trigger trigger)
+	internal static void Message(GameObject go, GameObject target, string function, UIButtonMessage.Trigger trigger)
 	{
 		UIButtonMessage message = go.AddComponent<UIButtonMessage>();
 		message.target = target;

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using static MenuLevel;
 
 /// <summary>
 /// The race levels, one per track at the track's levelIndex (2 to 6), as each race scene held it:
@@ -153,28 +154,6 @@ public static class RaceLevel
 	static AudioClip Clip(string name, float seconds)
 	{
 		return new AudioClip { name = name, length = seconds };
-	}
-
-	static UILabel Label(string name, GameObject parent, string text = "")
-	{
-		UILabel label = Node(name, parent, Vector3.zero).AddComponent<UILabel>();
-		label.text = text;
-		return label;
-	}
-
-	static UISprite Sprite(string name, GameObject parent, string spriteName)
-	{
-		UISprite sprite = Node(name, parent, Vector3.zero).AddComponent<UISprite>();
-		sprite.spriteName = spriteName;
-		return sprite;
-	}
-
-	static void Message(GameObject go, GameObject target, string function, UIButtonMessage.Trigger trigger)
-	{
-		UIButtonMessage message = go.AddComponent<UIButtonMessage>();
-		message.target = target;
-		message.functionName = function;
-		message.trigger = trigger;
 	}
 
 	/// <summary>A button whose click sends function to the RaceManager object.</summary>
