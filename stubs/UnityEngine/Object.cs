@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Player")]
@@ -116,7 +115,6 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed); }
 		public T[] GetComponents<T>() where T : Component { return components.OfType<T>().Where(c => !c.destroyed).ToArray(); }
 
 		internal IEnumerable<Component> ComponentsInChildren(Type type, bool includeInactive)
@@ -170,7 +168,6 @@ namespace UnityEngine
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 	}
 
 	public partial class Component : Object
@@ -179,26 +176,16 @@ namespace UnityEngine
 		public GameObject gameObject { get { return owner; } internal set { owner = value; } }
 		public Transform transform { get { return owner.transform; } }
 		public override string name { get { return owner.name; } set { owner.name = value; } }
-		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
-		public Component GetComponent(string type) { return owner.GetComponent(type); }
 		public T[] GetComponents<T>() where T : Component { return owner.GetComponents<T>(); }
-		public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
 		public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>() where T : Component { return owner.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return owner.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
 
 		public Rigidbody rigidbody { get { return owner.rigidbody; } }
 		public Renderer renderer { get { return owner.renderer; } }
-		public AudioSource audio { get { return owner.audio; } }
 		public GUITexture guiTexture { get { return owner.guiTexture; } }
-		public GUIText guiText { get { return owner.guiText; } }
-		public Camera camera { get { return owner.camera; } }
 	}
 
 	public partial class Behaviour : Component
@@ -220,13 +207,6 @@ namespace UnityEngine
 	public partial class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return UnityHost.StartCoroutine(this, routine); }
-		public Coroutine StartCoroutine(string methodName)
-		{
-			MethodInfo m = UnityHost.FindMethod(GetType(), methodName, 0);
-			return m == null ? null : StartCoroutine((IEnumerator)m.Invoke(this, null));
-		}
-		public void StopAllCoroutines() { UnityHost.StopCoroutines(this); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public partial class Coroutine : YieldInstruction
