@@ -16,14 +16,6 @@ namespace UnityEngine
 		internal readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		internal readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
-		public Material() { }
-		public Material(Material source)
-		{
-			name = source.name;
-			floats = new Dictionary<string, float>(source.floats);
-			textures = new Dictionary<string, Texture>(source.textures);
-			colors = new Dictionary<string, Color>(source.colors);
-		}
 		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
 		public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
 		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
@@ -33,21 +25,10 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public Material sharedMaterial;
-		/// <summary>As in Unity, reading material gives this renderer its own copy of the shared one.</summary>
 		public Material material
 		{
-			get
-			{
-				if (sharedMaterial != null && !ownMaterial)
-				{
-					sharedMaterial = new Material(sharedMaterial) { name = sharedMaterial.name + " (Instance)" };
-					ownMaterial = true;
-				}
-				return sharedMaterial;
-			}
-			set { sharedMaterial = value; ownMaterial = true; }
+			set { sharedMaterial = value; }
 		}
-		bool ownMaterial;
 	}
 	public partial class MeshRenderer : Renderer { }
 
@@ -107,6 +88,5 @@ namespace UnityEngine
 		public bool isPlaying { get { return playingUntil >= 0 && (loop || Time.time < playingUntil); } }
 		public void Play() { playingUntil = Time.time + (clip != null ? clip.length : 0f); }
 		public void Stop() { playingUntil = -1f; }
-		public void PlayOneShot(AudioClip clip) { oneShots++; }
 	}
 }
