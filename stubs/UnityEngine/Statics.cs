@@ -14,19 +14,18 @@ namespace UnityEngine
 		public static float timeScale = 1f;
 		public static float time { get { return (float)now; } }
 		public static float deltaTime { get { return 0.02f * timeScale; } }
-		public static float fixedDeltaTime { get { return 0.02f; } set { } }
+		public static float fixedDeltaTime { get { return 0.02f; } }
 		internal static void Advance() { now += deltaTime; }
 		internal static void Reset() { now = 0; timeScale = 1f; }
 	}
 
 	public enum KeyCode
 	{
-		None, Backspace, Tab, Return, Escape, Space, Delete,
-		Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow, DownArrow, RightArrow, LeftArrow,
-		F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt
+		None, Tab, Return, Escape,
+		A,
+		UpArrow, DownArrow,
+		F9, F12,
+		RightControl, LeftControl, RightAlt, LeftAlt
 	}
 
 	public static partial class Input
@@ -77,7 +76,6 @@ namespace UnityEngine
 		public static string loadedLevelName { get { return UnityHost.LevelName(UnityHost.loadedLevel) ?? UnityHost.loadedNamedLevel ?? string.Empty; } }
 		public static void LoadLevel(int index) { UnityHost.RequestLoad(index, index.ToString()); }
 		public static void LoadLevel(string name) { UnityHost.RequestLoad(UnityHost.LevelIndex(name), name); }
-		public static bool CanStreamedLevelBeLoaded(int index) { return index >= 0 && index < UnityHost.LevelCount; }
 		public static bool CanStreamedLevelBeLoaded(string name) { return UnityHost.LevelIndex(name) >= 0; }
 		public static void Quit()
 		{
@@ -99,7 +97,6 @@ namespace UnityEngine
 		public static void LogWarning(object message) { Log("Warning: " + message); }
 		public static void LogError(object message) { Log("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}
 
 	/// <summary>Typed key/value pairs kept as JSON in a file of the data folder.</summary>
@@ -114,7 +111,6 @@ namespace UnityEngine
 			if (File.Exists(file))
 				values = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(file));
 		}
-		public bool Has(string key) { return values.ContainsKey(key); }
 		public void Set<T>(string key, T value) { values[key] = JsonSerializer.SerializeToElement(value); }
 		public T Get<T>(string key, T defaultValue)
 		{
@@ -137,14 +133,10 @@ namespace UnityEngine
 		internal static PrefsStore store = new PrefsStore(Application.dataFolder, "PlayerPrefs.json");
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return store.Get(key, defaultValue); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return store.Get(key, defaultValue); }
 		public static string GetString(string key) { return GetString(key, string.Empty); }
 		public static string GetString(string key, string defaultValue) { return store.Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { store.Set(key, value); }
-		public static void SetFloat(string key, float value) { store.Set(key, value); }
 		public static void SetString(string key, string value) { store.Set(key, value); }
-		public static bool HasKey(string key) { return store.Has(key); }
 		public static void DeleteKey(string key) { store.Delete(key); }
 		public static void Save() { store.Save(); }
 	}
