@@ -7,8 +7,8 @@ using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
-	public enum AdPosition { Top, Bottom, TopLeft, TopRight, BottomLeft, BottomCenter, BottomRight }
-	public enum Gender { Unknown, Male, Female }
+	public enum AdPosition { BottomCenter }
+	public enum Gender { Male }
 
 	public class AdSize
 	{

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class CarDynamics : MonoBehaviour
 {
-	public enum Controller { axis, mouse, mobile, external }
+	public enum Controller { mobile }
 
 	public Controller controller = Controller.mobile;
 	public CarController carController;

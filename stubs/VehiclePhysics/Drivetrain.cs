@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class Drivetrain : MonoBehaviour
 {
-	public enum Transmissions { RWD, FWD, AWD }
+	public enum Transmissions { RWD }
 
 	public Transmissions transmission;
 	public float maxPower;
@@ -34,7 +34,7 @@ public class Axles : MonoBehaviour
 [Serializable]
 public class Axle
 {
-	public enum DifferentialType { Open, Limited_slip, Locked }
+	public enum DifferentialType { Open, Limited_slip }
 
 	public DifferentialType differential;
 }
