@@ -1,7 +1,6 @@
 // Stand-in for CodeStage.AntiCheat (Anti-Cheat Toolkit). The obscured types hold the plain values
 // here; PlayerPrefsObscured keeps its values beside PlayerPrefs under keys of its own.
 using System;
-using System.Globalization;
 using UnityEngine;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
@@ -18,14 +17,12 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 	}
 
 	[Serializable]
-	public struct ObscuredFloat : IFormattable
+	public struct ObscuredFloat
 	{
 		readonly float value;
 		ObscuredFloat(float value) { this.value = value; }
 		public static implicit operator ObscuredFloat(float value) { return new ObscuredFloat(value); }
 		public static implicit operator float(ObscuredFloat value) { return value.value; }
-		public override string ToString() { return value.ToString(CultureInfo.CurrentCulture); }
-		public string ToString(string format, IFormatProvider provider) { return value.ToString(format, provider); }
 	}
 }
 
