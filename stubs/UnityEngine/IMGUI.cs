@@ -19,7 +19,6 @@ namespace UnityEngine
 
 	public partial class GUIStyle
 	{
-		public string name = string.Empty;
 		public TextAnchor alignment;
 		public RectOffset padding = new RectOffset();
 	}
@@ -40,7 +39,7 @@ namespace UnityEngine
 		{
 			GUIStyle style;
 			if (!styles.TryGetValue(styleName, out style))
-				styles[styleName] = style = new GUIStyle { name = styleName };
+				styles[styleName] = style = new GUIStyle();
 			return style;
 		}
 	}

@@ -15,7 +15,6 @@ namespace UnityEngine
 	{
 		string objectName = string.Empty;
 		internal bool destroyed;
-		internal bool destroyPending;
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 

@@ -251,7 +251,6 @@ namespace UnityEngine
 
 		internal static void ScheduleDestroy(Object obj, float delay)
 		{
-			obj.destroyPending = true;
 			destroyQueue.Add(new KeyValuePair<Object, double>(obj, Time.time + delay));
 		}
 
