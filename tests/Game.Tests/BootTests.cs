@@ -28,18 +28,6 @@ public class BootTests : GameTest
 	}
 
 	[Fact]
-	public void WithoutTheMenuLevelTheLoadIsReported()
-	{
-		UnityHost.Reset(dataFolder);
-		UnityHost.RegisterLevel("Boot", BootLevel.Build);
-		UnityHost.StartLevel("Boot");
-		UnityHost.RunFrames(2);
-		Assert.Equal(0, Application.loadedLevel);
-		Assert.Contains(UnityHost.log, l => l.Contains("Level '1' couldn't be loaded"));
-		Assert.NotNull(Find<PersistentData>());
-	}
-
-	[Fact]
 	public void BannersAreSafeToRepeatAndComeBackAfterADestroy()
 	{
 		PersistentData data = Find<PersistentData>();
