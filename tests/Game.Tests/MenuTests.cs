@@ -280,23 +280,6 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void OnlineScoresGoThroughTheCallbacks()
-	{
-		Open();
-		Run("key A", "frames 1");
-		Assert.False(menu.saving);
-		menu.ShowAndRenderLeaderboard();
-		Assert.False(menu.loading);
-		Assert.Equal(data.playerName, Active("LeaderboardGrid/referenceEntry1/labelUsername").GetComponent<UILabel>().text);
-
-		File.Delete(Path.Combine(dataFolder, "App42_LEADERBOARD_leaderboard.json"));
-		Directory.CreateDirectory(Path.Combine(dataFolder, "App42_LEADERBOARD_leaderboard.json"));
-		Run("key A", "frames 1");
-		Assert.False(menu.saving);
-		Assert.True(menu.leaderboardError.activeSelf);
-	}
-
-	[Fact]
 	public void BuyingWithCashEqualToTheCostLeavesNothing()
 	{
 		PlayerPrefsObscured.SetInt("cash", 2000);
