@@ -20,12 +20,8 @@ public static class MixerLevel
 		OMS_Mixer mixer = mixerObject.AddComponent<OMS_Mixer>();
 		OMS_MixerIO mixerIO = mixerObject.AddComponent<OMS_MixerIO>();
 		mixerIO.fileDialogGUISkin = fileDialogSkin;
-		mixerIO.savePath = string.Empty;
-		mixerIO.autoPlayFilename = string.Empty;
-		mixerIO.nextScene = string.Empty;
 		OMS_MixerAnimator animator = mixerObject.AddComponent<OMS_MixerAnimator>();
 		animator.fileDialogGUISkin = fileDialogSkin;
-		animator.savePath = string.Empty;
 		mixerObject.AddComponent<ReplayCalls>();
 
 		// The inspector's ticks on OMS_Mixer, named in MIXER_SETTINGS (e.g. "recordOnStart loopPlayback autoSave").
@@ -62,9 +58,6 @@ public static class MixerLevel
 		recorder.playbackObjectWRL = RecorderLevel.Wheel(playback, 2);
 		recorder.playbackObjectWRR = RecorderLevel.Wheel(playback, 3);
 		OMS_DiskIO diskIO = vehicle.AddComponent<OMS_DiskIO>();
-		diskIO.savePath = string.Empty;
-		diskIO.autoPlayFilename = string.Empty;
-		diskIO.nextScene = string.Empty;
 		diskIO.mixerFileID = mixerFileID;
 		return vehicle;
 	}

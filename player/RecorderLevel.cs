@@ -46,15 +46,9 @@ public static class RecorderLevel
 		recorder.playbackCamera = camera;
 		recorder.displayPosRot = true;
 
-		// Strings the inspector serialised as empty (Unity never leaves a serialised string null).
 		OMS_DiskIO diskIO = oms.AddComponent<OMS_DiskIO>();
 		diskIO.fileDialogGUISkin = fileDialogSkin;
-		diskIO.savePath = string.Empty;
-		diskIO.autoPlayFilename = string.Empty;
-		diskIO.nextScene = string.Empty;
 		OMS_Website website = oms.AddComponent<OMS_Website>();
-		website.url = string.Empty;
-		website.nextScene = string.Empty;
 		OMS_NodeView nodeView = oms.AddComponent<OMS_NodeView>();
 		nodeView.unselectedMaterial = new Material { name = "OMS_NodeUnselected" };
 		nodeView.selectedMaterial = new Material { name = "OMS_NodeSelected" };

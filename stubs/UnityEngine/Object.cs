@@ -106,6 +106,10 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
+			// Unity's serialiser never leaves a serialised string field null: it starts as "".
+			foreach (System.Reflection.FieldInfo f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+				if (f.FieldType == typeof(string) && f.GetValue(c) == null && !f.IsNotSerialized)
+					f.SetValue(c, string.Empty);
 			components.Add(c);
 			UnityHost.ComponentAdded(c);
 			return c;
