@@ -55,12 +55,7 @@ public class MenuTests : GameTest
 		PlayerPrefsObscured.SetInt("totalPoints", 32500);
 		PlayerPrefsObscured.SetInt("cash", 2300);
 		PlayerPrefsObscured.SetInt("maxPoints_0_0", 20000);
-		PlayerPrefsObscured.SetString("vehicle_1", "true");
-		PlayerPrefsObscured.SetInt("selectedVehicle", 1);
-		PlayerPrefsObscured.SetString("vehicle_1_indexBodyColor_1", "true");
-		PlayerPrefsObscured.SetInt("vehicle_1_selectedBodyColor", 1);
-		PlayerPrefsObscured.SetString("vehicle_1_indexRim_2", "2");
-		PlayerPrefsObscured.SetInt("vehicle_1_selectedRim", 2);
+		SaveOwnedCustomisedRoadster();
 		Open();
 
 		Assert.Equal("Ayrton", Label("WelcomePlayerName"));

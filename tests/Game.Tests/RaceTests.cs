@@ -58,12 +58,7 @@ public class RaceTests : GameTest
 	[Fact]
 	public void RaceStartsWithTheCustomisedCarAndCountsDownToGo()
 	{
-		PlayerPrefsObscured.SetString("vehicle_1", "true");
-		PlayerPrefsObscured.SetInt("selectedVehicle", 1);
-		PlayerPrefsObscured.SetString("vehicle_1_indexBodyColor_1", "true");
-		PlayerPrefsObscured.SetInt("vehicle_1_selectedBodyColor", 1);
-		PlayerPrefsObscured.SetString("vehicle_1_indexRim_2", "2");
-		PlayerPrefsObscured.SetInt("vehicle_1_selectedRim", 2);
+		SaveOwnedCustomisedRoadster();
 		Race(1);
 		Assert.Equal(3, Application.loadedLevel);
 		GameObject car = race.playerCar;

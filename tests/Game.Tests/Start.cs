@@ -27,6 +27,17 @@ public abstract class GameTest : IDisposable
 		UnityHost.StartLevel(level);
 	}
 
+	/// <summary>A saved profile: the Roadster bought and selected, with its blue body and the Mesh rim.</summary>
+	protected static void SaveOwnedCustomisedRoadster()
+	{
+		CodeStage.AntiCheat.PlayerPrefsObscured.SetString("vehicle_1", "true");
+		CodeStage.AntiCheat.PlayerPrefsObscured.SetInt("selectedVehicle", 1);
+		CodeStage.AntiCheat.PlayerPrefsObscured.SetString("vehicle_1_indexBodyColor_1", "true");
+		CodeStage.AntiCheat.PlayerPrefsObscured.SetInt("vehicle_1_selectedBodyColor", 1);
+		CodeStage.AntiCheat.PlayerPrefsObscured.SetString("vehicle_1_indexRim_2", "2");
+		CodeStage.AntiCheat.PlayerPrefsObscured.SetInt("vehicle_1_selectedRim", 2);
+	}
+
 	protected static T Find<T>() where T : UnityEngine.Object
 	{
 		return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
