@@ -17,9 +17,9 @@ public static class BootLevel
 		data.menuLevelIndex = 1;
 		data.splashScreen = "Textures/Splash";
 		data.loadingImages = new string[] { "Textures/Loading0", "Textures/Loading1", "Textures/Loading2" };
-		data.guiLoadingTexture = GuiTexture(root, "GuiLoadingTexture", false);
-		data.guiSavingTexture = GuiTexture(root, "GuiSavingTexture", false);
-		data.guiSplashTexture = GuiTexture(root, "GuiSplashTexture", true);
+		data.guiLoadingTexture = GuiTexture(root, "GuiLoadingTexture");
+		data.guiSavingTexture = GuiTexture(root, "GuiSavingTexture");
+		data.guiSplashTexture = GuiTexture(root, "GuiSplashTexture");
 		data.garageRimCubemap = new Cubemap { name = "Cubemaps/Garage" };
 		data.musicVolume = 1f;
 		data.soundsVolume = 1f;
@@ -58,19 +58,20 @@ public static class BootLevel
 		data.tracks[3].inverseDirection = true;
 		data.tracks[3].onlyInPaidVersion = true;
 
+		// The championships hold free tracks only: Canyon Reverse is raced in the paid version alone.
 		data.championships = new Championship[]
 		{
 			new Championship
 			{
 				name = "Rookie Cup",
-				tracks = new Championship.Track[] { Stage(1, 20000), Stage(2, 25000), Stage(3, 30000) },
+				tracks = new Championship.Track[] { Stage(1, 20000), Stage(2, 25000), Stage(1, 30000) },
 			},
 			new Championship
 			{
 				name = "Pro Cup",
 				locked = true,
 				minCupForPrevChampToUnlock = Championship.Medal.bronze,
-				tracks = new Championship.Track[] { Stage(2, 40000), Stage(3, 45000), Stage(4, 50000), Stage(1, 40000) },
+				tracks = new Championship.Track[] { Stage(2, 40000), Stage(1, 45000), Stage(4, 50000), Stage(1, 40000) },
 			},
 		};
 
@@ -80,13 +81,11 @@ public static class BootLevel
 		country.AddComponent<MakePeristent>();
 	}
 
-	static GUITexture GuiTexture(GameObject parent, string name, bool enabled)
+	static GUITexture GuiTexture(GameObject parent, string name)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
-		GUITexture texture = go.AddComponent<GUITexture>();
-		texture.enabled = enabled;
-		return texture;
+		return go.AddComponent<GUITexture>();
 	}
 
 	static BodyColor Colour(string name, float r, float g, float b, int cost)
@@ -196,6 +195,7 @@ public static class BootLevel
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
 		return go;
 	}
 }

@@ -400,11 +400,11 @@ public class RaceManager : MonoBehaviour {
 				lapTimes[currentLap - 1] = lapTimer;
 			}
 			if (raceTimer >= (timeLimitForBonus * 2) * 0.9f && timeLeftTimer != null) {
-				if (leftTimer > 0.0f) {
+				if (leftTimer > 0.0f && !raceEnded) {
 					timeLeftTimer.gameObject.SetActive(true);
 					timeLeftTimer.text = FormatTime(leftTimer);
 					leftTimer -= Time.deltaTime;
-				} else {
+				} else if (leftTimer <= 0.0f) {
 					timeLeftTimer.gameObject.SetActive(false);										
 					EndRace("TIME  UP!", false);					
 					leftTimer = 0;					

@@ -63,10 +63,9 @@ namespace GoogleMobileAds.Api
 
 	public class InterstitialAd : AdView
 	{
-		internal bool shown;
 		public InterstitialAd(string adUnitId) { }
-		/// <summary>Never loaded: no ad could be fetched.</summary>
+		/// <summary>Never loaded: no ad could be fetched, so there is nothing to show.</summary>
 		public bool IsLoaded() { return false; }
-		public void Show() { shown = IsLoaded(); }
+		public void Show() { }
 	}
 }

@@ -301,7 +301,6 @@ namespace UnityEngine
 
 		// ---- levels ----
 
-		internal static int LevelCount { get { return levels.Count; } }
 		internal static string LevelName(int index) { return index >= 0 && index < levels.Count ? levels[index].name : null; }
 		internal static int LevelIndex(string name) { return levels.FindIndex(l => l.name == name); }
 

@@ -60,7 +60,6 @@ public class BootTests : GameTest
 		Assert.StartsWith("HandleInterstitialFailedToLoad event received with message: ", GoogleMobileAdsUnity.logValue);
 		GoogleMobileAdsUnity.ShowInterstitial();
 		Assert.Equal("Interstitial is not ready yet.", GoogleMobileAdsUnity.logValue);
-		Assert.False(GoogleMobileAdsUnity.interstitial.shown);
 	}
 
 	[Fact]

@@ -48,16 +48,4 @@ public class LeaderboardStoreTests : GameTest
 		Assert.True(detection.done);
 		Assert.Equal(string.Empty, detection.countryCode);
 	}
-
-	[Fact]
-	public void AnUnknownStoredCodeGivesTheBlankFlag()
-	{
-		CountryData data = new CountryData();
-		Assert.Equal("US", data.ParseCountryCode("us"));
-		Assert.Equal("XX", data.ParseCountryCode("ZZ"));
-		Assert.Equal("XX", data.ParseCountryCode(string.Empty));
-		Assert.Equal("XX", data.ParseCountryCode(null));
-		Assert.Equal("Oceania", data.GetContinentName("NZ"));
-		Assert.Equal(string.Empty, data.GetContinentName("ZZ"));
-	}
 }

@@ -11,11 +11,9 @@ public class MenuTests : GameTest
 	MenuManager menu;
 	PersistentData data;
 
-	/// <summary>Boot hands on to the menu; race levels stand in as empty levels at their indexes.</summary>
+	/// <summary>Boot hands on to the menu.</summary>
 	void Open()
 	{
-		while (UnityHost.LevelCount < 7)
-			UnityHost.RegisterLevel("Race", () => { });
 		UnityHost.RunFrames(1);
 		menu = Find<MenuManager>();
 		data = Find<PersistentData>();

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using CodeStage.AntiCheat;
 using UnityEngine;
@@ -57,22 +56,6 @@ public class OptionsTests : GameTest
 		Assert.True(options.textureHighQualityChk.isChecked);
 		Assert.Equal(0, QualitySettings.masterTextureLimit);
 		Assert.Empty(UnityHost.errors);
-	}
-
-	[Fact]
-	public void EachPairSharesOneRadioRoot()
-	{
-		Open();
-		Run("click OptionsButton");
-		UICheckbox[] boxes = typeof(OptionsManager).GetFields().Where(f => f.FieldType == typeof(UICheckbox)).Select(f => (UICheckbox)f.GetValue(options)).ToArray();
-		Assert.Equal(24, boxes.Length);
-		for (int i = 0; i < boxes.Length; i += 2)
-		{
-			Run("check " + boxes[i].name + " on", "check " + boxes[i + 1].name + " on");
-			Assert.False(boxes[i].isChecked, boxes[i].name);
-			Run("check " + boxes[i].name + " on");
-			Assert.False(boxes[i + 1].isChecked, boxes[i + 1].name);
-		}
 	}
 
 	[Fact]

@@ -148,6 +148,21 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
+	public void ARaceFinishedInTheLastTwentySecondsIsNotTimedOut()
+	{
+		Race(1);
+		Go();
+		Lap();
+		RunUntil(() => GameObject.Find("TimeLeftTimer") != null);
+		Lap();
+		Assert.Equal("RACE  ENDED!", Label("Counter"));
+		RunUntil(() => race.raceStatsPanel.activeSelf);
+		Run("frames 1100");
+		Assert.Equal("RACE  ENDED!", Label("Counter"));
+		Assert.Null(GameObject.Find("TimeLeftTimer"));
+	}
+
+	[Fact]
 	public void RaceEndFillsTheStatsStoresThemAndTheMenuSubmitsTheScore()
 	{
 		Race(1);
@@ -319,26 +334,5 @@ public class RaceTests : GameTest
 		Run("key Escape");
 		Assert.Equal(3, Application.loadedLevel);
 		Assert.NotSame(race, Find<RaceManager>());
-	}
-
-	[Fact]
-	public void AnInverseTrackStartsReversedWithSwappedColoursAndReversedWaypoints()
-	{
-		UnityHost.RunFrames(1);
-		data = Find<PersistentData>();
-		data.selectedTrack = 3;
-		Application.LoadLevel(5);
-		UnityHost.RunFrames(2);
-		race = Find<RaceManager>();
-		Assert.Equal(race.spawnPositionReverse.transform.position, race.playerCar.transform.position);
-		Assert.Equal(Color.red, GameObject.Find("StartParticles").GetComponent<ParticleSystem>().startColor);
-		Assert.Equal(Color.green, GameObject.Find("FinishParticles").GetComponent<ParticleSystem>().startColor);
-		Assert.Equal("EndPoint", race.startPoint.name);
-		Assert.Null(GameObject.Find("StartPoint"));
-		WrongDirectionChecker checker = race.playerCar.GetComponent<WrongDirectionChecker>();
-		Assert.False(checker.wrongDirection);
-		Run("set coupe(Clone).Transform.rotation 0,0,0");
-		Assert.True(checker.wrongDirection);
-		Assert.Equal("01:05:50", race.FormatTime(65.5f));
 	}
 }

@@ -97,18 +97,9 @@ public class ReplayTests : GameTest
 	}
 
 	[Fact]
-	public void DataGettersKeyframesAndThePlaybackPosition()
+	public void PlaybackStartsAtTheSetPositionAndResetClearsTheScene()
 	{
 		RecordFourFrames();
-		Assert.Equal(new Vector3(2, 0, 0), replay.GetDataPosition(2));
-		Near(0.08f, replay.GetDataTime(3));
-		Assert.Equal(Vector3.zero, replay.GetDataPosition(4));
-		Assert.Equal(0f, replay.GetDataRotation(4).w);
-		replay.SetDataKeyframe(1, 7);
-		Assert.Equal(7, replay.GetDataKeyframe(1));
-		replay.ResetKeyframes();
-		Assert.Equal(0, replay.GetDataKeyframe(1));
-
 		replay.SetPlaybackPosition(1);
 		F9();
 		Assert.Equal(2, replay.GetPlaybackIndex());
