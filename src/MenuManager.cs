@@ -426,11 +426,15 @@ public class MenuManager : MonoBehaviour
 		selectionNameLabel.gameObject.SetActive(false);
 		
 		// LISTEN EVENTS
-		leaderboardOnlineWorldChk.onStateChange += OnActivateOnlineWorld;
-		leaderboardOnlineCountryChk.onStateChange += OnActivateOnlineCountry;
-		leaderboardLocalChk.onStateChange += OnActivateLocal;
-		freerideChk.onStateChange += OnActivateFreeride;
-		raceChk.onStateChange += OnActivateRace;
+		// Only on the first Init: a go-back calls Init(false) again, which would add them twice.
+		if(loadProfiles)
+		{
+			leaderboardOnlineWorldChk.onStateChange += OnActivateOnlineWorld;
+			leaderboardOnlineCountryChk.onStateChange += OnActivateOnlineCountry;
+			leaderboardLocalChk.onStateChange += OnActivateLocal;
+			freerideChk.onStateChange += OnActivateFreeride;
+			raceChk.onStateChange += OnActivateRace;
+		}
 	}
 	#endregion
 	
@@ -616,7 +620,8 @@ public class MenuManager : MonoBehaviour
 			exitPanel.SetActive(true);		
 		}
 		
-		if( Input.GetKeyDown(KeyCode.A))
+		// A developer's shortcut to upload the current score: only in the editor.
+		if(Application.isEditor && Input.GetKeyDown(KeyCode.A))
 		{
 			SaveOnlineLeaderboard();
 		}
@@ -2823,11 +2828,11 @@ public class MenuManager : MonoBehaviour
 	{
 		Application.OpenURL("https://www.facebook.com/YOUR_PAGE_ID");
 		
+		// The 500 cash reward is paid 2 seconds after the page opens. The "facebook500" flag is
+		// read after the wait, so a second tap within it does not pay the reward again.
+		yield return new WaitForSeconds(2.0f);
 		if(!bool.Parse(PlayerPrefs.GetString ("facebook500","false")))
 		{
-			// The 500 cash reward is paid 2 seconds after the page opens. Only the "facebook500"
-			// flag stops it from being paid twice.
-			yield return new WaitForSeconds(2.0f);
 			facebook500.gameObject.SetActive(false);
 			persistentData.cash += 500;
             PlayerPrefsObscured.SetInt("cash", persistentData.cash);

@@ -77,6 +77,8 @@ namespace UnityEngine
 		public static void LoadLevel(int index) { UnityHost.RequestLoad(index, index.ToString()); }
 		public static void LoadLevel(string name) { UnityHost.RequestLoad(UnityHost.LevelIndex(name), name); }
 		public static bool CanStreamedLevelBeLoaded(string name) { return UnityHost.LevelIndex(name) >= 0; }
+		/// <summary>The start runs as the game's player, not in the editor (Quit ends the run).</summary>
+		public static bool isEditor { get { return false; } }
 		public static void Quit()
 		{
 			Debug.Log("Application.Quit");

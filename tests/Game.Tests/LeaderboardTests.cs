@@ -175,7 +175,7 @@ public class LeaderboardTests : GameTest
 		Assert.True(menu.leaderboardError.activeSelf);
 		Assert.False(menu.loading);
 		Assert.True(menu.leaderboardLocalChk.enabled);
-		Run("click LeaderboardErrorCloseButton", "key A");
+		Run("click LeaderboardErrorCloseButton", "send MenuManager SubmitScore");
 		Assert.True(menu.leaderboardError.activeSelf);
 		Assert.False(menu.saving);
 		Assert.False(data.guiSavingTexture.gameObject.activeSelf);

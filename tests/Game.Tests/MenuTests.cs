@@ -328,6 +328,15 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void BackToTheMainMenuListensToEachCheckboxOnce()
+	{
+		Open();
+		Run("click RaceButton", "click BackButton", "click CareerButton", "click BackButton");
+		Assert.Single(menu.leaderboardLocalChk.onStateChange.GetInvocationList());
+		Assert.Single(menu.freerideChk.onStateChange.GetInvocationList());
+	}
+
+	[Fact]
 	public void TheSelectedRimIsKeptWhenRimsWereBoughtOutOfOrder()
 	{
 		PlayerPrefsObscured.SetInt("cash", 2000);
