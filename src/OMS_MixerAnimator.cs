@@ -554,8 +554,6 @@ public class OMS_MixerAnimator : MonoBehaviour
     {
         dlgFullPath = "Assets";
 
-        errorStatus = false;
-
         if (animationFolder == null)
         {
             errorStatus = true;
@@ -611,7 +609,7 @@ public class OMS_MixerAnimator : MonoBehaviour
     private void InitializeAnimationDataPreCheck()
     {
         // When the clip is unsaved the user is prompted first. initializeAfterSavePrompt makes
-        // SaveToAssetDatabase reset the data once the save completes.
+        // SaveToAssetDatabase reset the data once the last object is saved.
         if (!animationClipSaved)
         {
             promptToSave = true;
@@ -663,6 +661,7 @@ public class OMS_MixerAnimator : MonoBehaviour
         lastKeyframe = 0;
 
         promptToSave = false;
+        initializeAfterSavePrompt = false;
         animationClipSaved = true;
         saveWithoutPrompting = false;
         currentKeyframe = keyframeNotSet;
@@ -1212,8 +1211,6 @@ public class OMS_MixerAnimator : MonoBehaviour
 
     private void SaveToAssetDatabase()
     {
-        errorStatus = false;
-
         // The folders are checked and created again before each save, since they can change after
         // Start.
         if (CheckSaveAnimationFolders())
@@ -1222,7 +1219,7 @@ public class OMS_MixerAnimator : MonoBehaviour
             {
                 SaveSelectedFile();
 
-                if (initializeAfterSavePrompt)
+                if ((initializeAfterSavePrompt) && (currentObjectIndex == animationMaster.GetParentRSCount() - 1))
                 {
                     InitializeAnimationData();
                 }

@@ -101,7 +101,7 @@ public class OMS_MixerIO : MonoBehaviour {
 			AutoPlay();
 		}
 		if (Input.GetKeyUp(hideLeftKey) || Input.GetKeyUp(hideRightKey)) {
-			// Double tap needed to hide
+			// A release within doubleTapTime of the last one is ignored (double-tap guard)
 			if (Time.time - keyPressTime > doubleTapTime ) {
 				if (userHideDisplay) {
 					userHideDisplay = false;
@@ -301,7 +301,7 @@ public class OMS_MixerIO : MonoBehaviour {
 		int parsedFrame;
 
 		// The file is read only when an OMS_Mixer is present and enabled; otherwise nothing is
-		// parsed and the reader is left open.
+		// parsed and the reader is only closed.
 		StreamReader sr = new StreamReader(dataFilename);
 		if (sr == null) {
 			errorStatus = true;
@@ -431,6 +431,9 @@ public class OMS_MixerIO : MonoBehaviour {
 			okToSaveAs = false;
 			KeyframeDataAvailable(false);
 		}
+		}
+		else {
+			sr.Close();
 		}
 	}
 

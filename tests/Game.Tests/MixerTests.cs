@@ -184,6 +184,22 @@ public class MixerTests : GameTest
 	}
 
 	[Fact]
+	public void ASaveFromTheUnsavedPromptResetsOnceAndALaterSaveKeepsTheKeyframes()
+	{
+		Record();
+		Press("Add Keyframe");
+		Press("New");
+		Press("Save");
+		Press("OK");
+		Assert.Equal(0, mixer.GetDataKeyframe(0));
+		GUI.Slide(1, 10);
+		UnityHost.RunFrames(1);
+		Press("Add Keyframe");
+		Press("Save*", 2);
+		Assert.Equal(1, mixer.GetDataKeyframe(10));
+	}
+
+	[Fact]
 	public void SessionsCountUpAndASaveAfterALoadRewritesThatSessionOnly()
 	{
 		Record();
