@@ -955,7 +955,6 @@ public class OMS_RecAnimator : MonoBehaviour {
 		
 		GUI.Box(new Rect(Screen.width/2, Screen.height/2, 100, 24), "Loading...");
 		
-		bool firstTime = true;				//First time differs from the rest to track deltas successfully.
 		keyframeDataAvaiable = false;
 		tempKeyframe.Clear();
 		
@@ -965,16 +964,6 @@ public class OMS_RecAnimator : MonoBehaviour {
 			for(int i = 0; i < dataCount; i++) {
 				if(omsRecorder.GetDataKeyframe(i) == keyframeFromFile) {
 					tempKeyframe.Add(i);	//Take a copy of the keyframes in memory.
-
-					//Original values lost on first keyframe set (delta analysis).
-					if(firstTime) {
-						firstTime = false;
-						// Offsetting the stored position by -1 on each axis makes the first loaded
-						// keyframe always differ from prev*, so AddKeyframeDelta is sure to re-add
-						// it.
-						prevPosition = omsRecorder.GetDataPosition(i) + new Vector3(-1.0f, -1.0f, -1.0f);
-						prevRotation = omsRecorder.GetDataRotation(i);
-					}
 				}
 			}
 		}
@@ -1512,6 +1501,9 @@ public class OMS_RecAnimator : MonoBehaviour {
 		//Note: An animation's reference in the hierarchy of game objects
 		//indicates which object in the hierarchy the animation is applied to.
 
+		// CheckAnimationPlayStatus puts this parent back after a local clip plays.
+		prevParent = objectToRecord.transform.parent;
+		
 		//Implemented differently due to local - localPosition/localRotation intracacies and messy sequence of steps otherwise.
 		if(localAnimation) {
 			if(localAnimationEmpty == null) {
@@ -1522,9 +1514,6 @@ public class OMS_RecAnimator : MonoBehaviour {
 			relativePath = objectToRecordName;
 		} else {
 			animationTarget = objectToRecord;
-			// prevParent is recorded only in the global branch. CheckAnimationPlayStatus puts it
-			// back after a local clip plays.
-			prevParent = objectToRecord.transform.parent;
 			relativePath = string.Empty;
 		}
 		
@@ -1939,10 +1928,8 @@ public class OMS_RecAnimator : MonoBehaviour {
 			
 		} else if(createKeyframeOnSet2 == true) {
 
-			//Check for deltas.
-			if(AddKeyframeDelta(currentIndex)) {
-				AddKeyframeMarker();
-			}
+			//Every stored keyframe is restored, also one that holds the pose of the one before (a pause).
+			AddKeyframeMarker();
 			
 			LoadKeyframeDataFromFile();
 		}

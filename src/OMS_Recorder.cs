@@ -200,6 +200,23 @@ public class OMS_Recorder : MonoBehaviour
 			}
 		}
 
+		if (playbackObjectWFL == null)
+		{
+			playbackObjectWFL = wheelFLToRecord;
+		}
+		if (playbackObjectWFR == null)
+		{
+			playbackObjectWFR = wheelFRToRecord;
+		}
+		if (playbackObjectWRL == null)
+		{
+			playbackObjectWRL = wheelRLToRecord;
+		}
+		if (playbackObjectWRR == null)
+		{
+			playbackObjectWRR = wheelRRToRecord;
+		}
+
 		if (playbackObject == null)
 		{
 			errorMessage += "No object specified for playback. ";
@@ -248,13 +265,12 @@ public class OMS_Recorder : MonoBehaviour
 			{
 				recPosition = objectToRecord.transform.position;
 				recRotation = objectToRecord.transform.rotation;
-				// Wheels are sampled in local space so their turn is stored relative to the body;
-				// these four fields have no null check, so all four wheel objects must be assigned
-				// before recording starts.
-				recWFLRotation = wheelFLToRecord.transform.localRotation;
-				recWFRRotation = wheelFRToRecord.transform.localRotation;
-				recWRLRotation = wheelRLToRecord.transform.localRotation;
-				recWRRRotation = wheelRRToRecord.transform.localRotation;
+				// Wheels are sampled in local space so their turn is stored relative to the body; a
+				// wheel that is not assigned is stored at rest.
+				recWFLRotation = wheelFLToRecord != null ? wheelFLToRecord.transform.localRotation : Quaternion.identity;
+				recWFRRotation = wheelFRToRecord != null ? wheelFRToRecord.transform.localRotation : Quaternion.identity;
+				recWRLRotation = wheelRLToRecord != null ? wheelRLToRecord.transform.localRotation : Quaternion.identity;
+				recWRRRotation = wheelRRToRecord != null ? wheelRRToRecord.transform.localRotation : Quaternion.identity;
 
 				// timeKeeper restarts at zero in StartRecording, so dataTime holds seconds since
 				// the recording began; a 60 fps run gives roughly 0.0167, 0.0333 and so on.
@@ -336,11 +352,23 @@ public class OMS_Recorder : MonoBehaviour
 					playbackObject.transform.position = dataPosition[playbackIndex];
 					playbackObject.transform.rotation = dataRotation[playbackIndex];
 
-					// animate the wheels
-					playbackObjectWFL.transform.localRotation = wheelFLRotation[playbackIndex];
-					playbackObjectWFR.transform.localRotation = wheelFRRotation[playbackIndex];
-					playbackObjectWRL.transform.localRotation = wheelRLRotation[playbackIndex];
-					playbackObjectWRR.transform.localRotation = wheelRRRotation[playbackIndex];
+					// animate the wheels that are assigned
+					if (playbackObjectWFL != null)
+					{
+						playbackObjectWFL.transform.localRotation = wheelFLRotation[playbackIndex];
+					}
+					if (playbackObjectWFR != null)
+					{
+						playbackObjectWFR.transform.localRotation = wheelFRRotation[playbackIndex];
+					}
+					if (playbackObjectWRL != null)
+					{
+						playbackObjectWRL.transform.localRotation = wheelRLRotation[playbackIndex];
+					}
+					if (playbackObjectWRR != null)
+					{
+						playbackObjectWRR.transform.localRotation = wheelRRRotation[playbackIndex];
+					}
 
 					// update the playback slider
 					sliderPosition = playbackIndex;
@@ -437,7 +465,10 @@ public class OMS_Recorder : MonoBehaviour
 			// Runs only when a first/third person camera was set at startup and has since been
 			// lost; the camera is then searched for under the found object.
 			Camera camera = (Camera)objectToRecord.GetComponentInChildren(typeof(Camera));
-			firstThirdPersonCamera = camera.gameObject;
+			if (camera != null)
+			{
+				firstThirdPersonCamera = camera.gameObject;
+			}
 		}
 	}
 
@@ -450,7 +481,10 @@ public class OMS_Recorder : MonoBehaviour
 			// When playbackCamera is unset, the first camera under the playback object is used for
 			// playback.
 			Camera camera = (Camera)playbackObject.GetComponentInChildren(typeof(Camera));
-			playbackCamera = camera.gameObject;
+			if (camera != null)
+			{
+				playbackCamera = camera.gameObject;
+			}
 		}
 	}
 	
@@ -1730,6 +1764,7 @@ public class OMS_Recorder : MonoBehaviour
 
 		// autoPlayMode hides every control except the optional transform readout.
 		autoPlayMode = true;
+		playMode = true;
 		playbackMode = true;
 	}
 

@@ -7,7 +7,7 @@ using Xunit;
 public class RecorderTests : GameTest
 {
 	readonly OMS_Recorder recorder;
-	readonly GameObject car, playback;
+	GameObject car, playback;
 
 	public RecorderTests()
 	{
@@ -309,5 +309,71 @@ public class RecorderTests : GameTest
 		UnityHost.RunFrames(1);
 		Assert.True(Drawn("Load File"));
 		Assert.True(diskIO.IsDataSaved());
+	}
+
+	/// <summary>Opens the Recorder level again with its wiring changed before it wakes, as an inspector would hold it.</summary>
+	OMS_Recorder Rewire(System.Action<OMS_Recorder> wire)
+	{
+		UnityHost.RegisterNamedLevel("Recorder", () => { RecorderLevel.Build(); wire(GameObject.Find("OMS").GetComponent<OMS_Recorder>()); });
+		UnityHost.StartLevel("Recorder");
+		UnityHost.RunFrames(26);
+		return Find<OMS_Recorder>();
+	}
+
+	[Fact]
+	public void UnassignedPlaybackWheelsPlayOnTheRecordedWheels()
+	{
+		Rewire(r => r.playbackObjectWFL = r.playbackObjectWFR = r.playbackObjectWRL = r.playbackObjectWRR = null);
+		car = GameObject.Find("Car");
+		Record();
+		Press("Playback");
+		UnityHost.RunFrames(4);
+		Assert.Equal(Quaternion.Euler(40, 0, 0), car.transform.Find("WheelFL").localRotation);
+		Assert.Empty(UnityHost.errors);
+	}
+
+	[Fact]
+	public void AnObjectWithoutWheelsIsRecordedAndPlayedBack()
+	{
+		Rewire(r => r.wheelFLToRecord = r.wheelFRToRecord = r.wheelRLToRecord = r.wheelRRToRecord = r.playbackObjectWFL = r.playbackObjectWFR = r.playbackObjectWRL = r.playbackObjectWRR = null);
+		car = GameObject.Find("Car");
+		Record();
+		Assert.Equal(31, Find<OMS_Recorder>().GetDataCount());
+		Press("Playback");
+		UnityHost.RunFrames(4);
+		Assert.Equal(new Vector3(0, 0, 4), GameObject.Find("PlaybackCar").transform.position);
+		Assert.Empty(UnityHost.errors);
+	}
+
+	[Fact]
+	public void LocalClipGivesTheObjectItsParentBack()
+	{
+		GameObject garage = null;
+		Rewire(r => { garage = new GameObject("Garage"); r.objectToRecord.transform.parent = garage.transform; r.GetComponent<OMS_RecAnimator>().localAnimation = true; });
+		car = GameObject.Find("Garage/Car");
+		Record();
+		Slide(1, 5);
+		Press("Add Keyframe");
+		Slide(1, 20);
+		Press("Add Keyframe");
+		Press("Preview");
+		Press("Preview");
+		UnityHost.RunFrames(1);
+		Assert.Same(garage.transform, car.transform.parent);
+	}
+
+	[Fact]
+	public void StoredKeyframesOfAPauseAreAllLoaded()
+	{
+		string folder = Path.Combine(Application.dataPath, "OMS_Data");
+		Directory.CreateDirectory(folder);
+		WriteRecording(Path.Combine(folder, "pause.txt"), "0,0,1,0,0,0,1,0.02,1", "0,0,1,0,0,0,1,0.04,1", "0,0,3,0,0,0,1,0.06,1");
+		Press("Load...");
+		GUI.Type("pause.txt");
+		Press("Open");
+		Press("Load keyframes from file");
+		UnityHost.RunFrames(4);
+		Assert.True(Drawn("3 keyframes were added"));
+		Assert.Equal(new int[] { 1, 1, 1 }, Enumerable.Range(0, 3).Select(recorder.GetDataKeyframe));
 	}
 }
