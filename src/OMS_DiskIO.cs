@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 
 //--------------------------------------------------------------------------------------------------
 // Description: This script performs disk I/O. The saved data that related to an animated gameobject
@@ -414,6 +415,9 @@ public class OMS_DiskIO : MonoBehaviour
 		bool error = false;
 		bool hasKeyframeData = false;
 		
+		// A new load starts unflagged: the loop and the checks below read errorStatus.
+		errorStatus = false;
+		
 		// The whole file is read through one reader. Line 1 holds the record count, and each later
 		// line holds one record.
 		System.IO.StreamReader file = new System.IO.StreamReader(dataFilename);
@@ -461,15 +465,15 @@ public class OMS_DiskIO : MonoBehaviour
 										Quaternion rotation;
 										
 										// Attempt to parse data as float to validate data
-										if(Single.TryParse(lineItems[0], out lineF1)==false)
+										if(Single.TryParse(lineItems[0], NumberStyles.Float, CultureInfo.InvariantCulture, out lineF1)==false)
 										{
 											error = true;
 										}
-										else if (Single.TryParse(lineItems[1], out lineF2)==false)
+										else if (Single.TryParse(lineItems[1], NumberStyles.Float, CultureInfo.InvariantCulture, out lineF2)==false)
 										{
 											error = true;
 										}
-										else if (Single.TryParse(lineItems[2], out lineF3)==false)
+										else if (Single.TryParse(lineItems[2], NumberStyles.Float, CultureInfo.InvariantCulture, out lineF3)==false)
 										{
 											error = true;
 										}
@@ -478,19 +482,19 @@ public class OMS_DiskIO : MonoBehaviour
 											position = new Vector3(lineF1, lineF2, lineF3);
 
 											// Attempt to parse data as float to validate data
-											if(Single.TryParse(lineItems[3], out lineF1)==false)
+											if(Single.TryParse(lineItems[3], NumberStyles.Float, CultureInfo.InvariantCulture, out lineF1)==false)
 											{
 												error = true;
 											}
-											else if (Single.TryParse(lineItems[4], out lineF2)==false)
+											else if (Single.TryParse(lineItems[4], NumberStyles.Float, CultureInfo.InvariantCulture, out lineF2)==false)
 											{
 												error = true;
 											}
-											else if (Single.TryParse(lineItems[5], out lineF3)==false)
+											else if (Single.TryParse(lineItems[5], NumberStyles.Float, CultureInfo.InvariantCulture, out lineF3)==false)
 											{
 												error = true;
 											}
-											else if (Single.TryParse(lineItems[6], out qLineF4)==false)
+											else if (Single.TryParse(lineItems[6], NumberStyles.Float, CultureInfo.InvariantCulture, out qLineF4)==false)
 											{
 												error = true;
 											}
@@ -499,7 +503,7 @@ public class OMS_DiskIO : MonoBehaviour
 												rotation = new Quaternion(lineF1, lineF2, lineF3, qLineF4);
 												
 												// Attempt to parse data as float to validate data
-												if(Single.TryParse(lineItems[7], out qLineF5)==false)
+												if(Single.TryParse(lineItems[7], NumberStyles.Float, CultureInfo.InvariantCulture, out qLineF5)==false)
 												{
 													error = true;
 												}
@@ -555,7 +559,6 @@ public class OMS_DiskIO : MonoBehaviour
 					errorMessage = "First record length is zero";
 				}
             }
-            file.Close();
 						
 			if (error)
 			{
@@ -610,6 +613,7 @@ public class OMS_DiskIO : MonoBehaviour
                 KeyframeDataAvailable(false);
             }
         }
+        file.Close();
     }
     
     private void Save(int mode)
@@ -737,10 +741,9 @@ public class OMS_DiskIO : MonoBehaviour
                     time = recorder.GetDataTime(i);
                     keyframe = recorder.GetDataKeyframe(i);
                     
-                    // Fields are written in the order LoadData reads them back. Each value uses
-                    // its default ToString, so the reader's TryParse must accept the same number
-                    // format.
-                    textLine = (position.x).ToString() + "," + (position.y).ToString() + "," + (position.z).ToString() + "," + (rotation.x).ToString() + "," + (rotation.y).ToString() + "," + (rotation.z).ToString() + "," + (rotation.w).ToString() + "," + (time).ToString() + "," + (keyframe).ToString();
+                    // Fields are written in the order LoadData reads them back, the numbers in the
+                    // invariant culture (dot decimals) that the reader parses.
+                    textLine = (position.x).ToString(CultureInfo.InvariantCulture) + "," + (position.y).ToString(CultureInfo.InvariantCulture) + "," + (position.z).ToString(CultureInfo.InvariantCulture) + "," + (rotation.x).ToString(CultureInfo.InvariantCulture) + "," + (rotation.y).ToString(CultureInfo.InvariantCulture) + "," + (rotation.z).ToString(CultureInfo.InvariantCulture) + "," + (rotation.w).ToString(CultureInfo.InvariantCulture) + "," + (time).ToString(CultureInfo.InvariantCulture) + "," + (keyframe).ToString();
                     file.WriteLine(textLine);
                 }
             }

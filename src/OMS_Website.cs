@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System.Text.RegularExpressions;  // for Regex
 
 public class OMS_Website : MonoBehaviour {
@@ -242,6 +243,9 @@ public class OMS_Website : MonoBehaviour {
 		// Reset the log file name and time in the control panel
 		SetDiskIOFileInfo("reset");
 
+		// A new file starts unflagged: the checks below read errorStatus
+		errorStatus = false;
+
 		// Check if the downloaded text string contains any data
 		if(www.text != null)
 		{
@@ -343,7 +347,7 @@ public class OMS_Website : MonoBehaviour {
 			while((currentRecordNumber <= numberOfRecords) && (parseError == false) && (errorStatus == false))
 			{
 				// Check if the line is valid
-				if(analysedData[currentRecordNumber] != null)
+				if(currentRecordNumber < analysedData.Length && analysedData[currentRecordNumber] != null)
 				{
 					if(analysedData[currentRecordNumber].Length > 0)
 					{
@@ -354,15 +358,15 @@ public class OMS_Website : MonoBehaviour {
 						if(currentRecord.Length >= 9)
 						{
 							// Check if the measurements were successfully parsed
-							if(!float.TryParse(currentRecord[0], out xPos))
+							if(!float.TryParse(currentRecord[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xPos))
 							{
 								parseError = true;
 							}
-							else if(!float.TryParse(currentRecord[1], out yPos))
+							else if(!float.TryParse(currentRecord[1], NumberStyles.Float, CultureInfo.InvariantCulture, out yPos))
 							{
 								parseError = true;	
 							}
-							else if(!float.TryParse(currentRecord[2], out zPos))
+							else if(!float.TryParse(currentRecord[2], NumberStyles.Float, CultureInfo.InvariantCulture, out zPos))
 							{
 								parseError = true;
 							}
@@ -370,19 +374,19 @@ public class OMS_Website : MonoBehaviour {
 							{
 								objectPosition = new Vector3(xPos, yPos, zPos);
 								
-								if(!float.TryParse(currentRecord[3], out xRot))
+								if(!float.TryParse(currentRecord[3], NumberStyles.Float, CultureInfo.InvariantCulture, out xRot))
 								{
 									parseError = true;
 								}
-								else if(!float.TryParse(currentRecord[4], out yRot))
+								else if(!float.TryParse(currentRecord[4], NumberStyles.Float, CultureInfo.InvariantCulture, out yRot))
 								{
 									parseError = true;	
 								}
-								else if(!float.TryParse(currentRecord[5], out zRot))
+								else if(!float.TryParse(currentRecord[5], NumberStyles.Float, CultureInfo.InvariantCulture, out zRot))
 								{
 									parseError = true;
 								}
-								else if(!float.TryParse(currentRecord[6], out rotationW))
+								else if(!float.TryParse(currentRecord[6], NumberStyles.Float, CultureInfo.InvariantCulture, out rotationW))
 								{
 									parseError = true;
 								}
@@ -390,7 +394,7 @@ public class OMS_Website : MonoBehaviour {
 								{
 									objectOrientation = new Quaternion(xRot, yRot, zRot, rotationW);
 									
-									if(!float.TryParse(currentRecord[7], out currentTime))
+									if(!float.TryParse(currentRecord[7], NumberStyles.Float, CultureInfo.InvariantCulture, out currentTime))
 									{
 										parseError = true;
 									}
@@ -478,7 +482,7 @@ public class OMS_Website : MonoBehaviour {
 			SetDiskIOFileInfo(url);
 
 			// Check if playing back the logged data
-			if(autoPlayMode)
+			if(autoPlay)
 			{
 				StartAutoPlayMode();
 			}

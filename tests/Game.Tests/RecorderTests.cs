@@ -310,4 +310,65 @@ public class RecorderTests : GameTest
 		Assert.True(Drawn("Load File"));
 		Assert.True(diskIO.IsDataSaved());
 	}
+
+	// Disk and website loading (OMS_DiskIO, OMS_Website)
+
+	[Fact]
+	public void RecordingsAreWrittenAndReadWithDotDecimalsInAnyCulture()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			Record();
+			float time = recorder.GetDataTime(7);
+			Press("Save*");
+			string file = Directory.GetFiles(Path.Combine(Application.dataPath, "OMS_Data")).Single();
+			Assert.Equal(9, File.ReadAllLines(file)[8].Split(',').Length);
+			Press("Load...");
+			GUI.Type(Path.GetFileName(file));
+			Press("Open");
+			Assert.Equal(time, recorder.GetDataTime(7));
+
+			string url = Path.Combine(dataFolder, "dot.txt");
+			WriteRecording(url, "0.5,0,1.25,0,0,0,1,0.02,0");
+			Find<OMS_Website>().LoadAndPlayFile("file://" + url, false, null);
+			UnityHost.RunFrames(2);
+			Assert.Equal(new Vector3(0.5f, 0, 1.25f), recorder.GetDataPosition(0));
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	[Fact]
+	public void ALoadByCallReadsTheFileThoughAnEarlierErrorIsStillFlagged()
+	{
+		OMS_DiskIO diskIO = Find<OMS_DiskIO>();
+		WriteRecording(Path.Combine(dataFolder, "two.txt"), "0,0,1,0,0,0,1,0.02,0", "0,0,2,0,0,0,1,0.04,0");
+		diskIO.LoadAndPlayFile(dataFolder, "none.txt", false, null);
+		diskIO.LoadAndPlayFile(dataFolder, "two.txt", false, null);
+		Assert.Equal(2, recorder.GetDataCount());
+		Assert.Equal(2, recorder.GetStatus());
+	}
+
+	[Fact]
+	public void UrlLoadPlaysAsAskedEachTimeAndReportsMissingRecords()
+	{
+		OMS_Website website = Find<OMS_Website>();
+		string file = Path.Combine(dataFolder, "two.txt");
+		WriteRecording(file, "0,0,1,0,0,0,1,0.02,0", "0,0,2,0,0,0,1,0.04,0");
+		website.LoadAndPlayFile("file://" + file, true, null);
+		UnityHost.RunFrames(3);
+		website.LoadAndPlayFile("file://" + file, false, null);
+		UnityHost.RunFrames(3);
+		Assert.Equal(2, recorder.GetStatus());
+
+		File.WriteAllText(file, "3\n0,0,1,0,0,0,1,0.02,0\n0,0,2,0,0,0,1,0.04,0");
+		website.LoadAndPlayFile("file://" + file, false, null);
+		UnityHost.RunFrames(3);
+		Assert.True(Drawn("Object Motion Studio Website Error: Record 3 is null"));
+		Assert.Empty(UnityHost.errors);
+	}
 }
