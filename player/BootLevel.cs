@@ -167,6 +167,7 @@ public static class BootLevel
 		SparkManager sparks = car.AddComponent<SparkManager>();
 		sparks.leftSparkles = Child(car, "LeftSparks").AddComponent<ParticleSystem>();
 		sparks.rightSparkles = Child(car, "RightSparks").AddComponent<ParticleSystem>();
+		sparks.wallMaterial = RaceLevel.wallMaterial;
 		sparks.leftSparkles.transform.localPosition = new Vector3(-0.9f, 0.4f, 0);
 		sparks.rightSparkles.transform.localPosition = new Vector3(0.9f, 0.4f, 0);
 		drivetrain.axles.allWheels = new Wheel[4];

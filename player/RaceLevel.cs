@@ -13,6 +13,9 @@ public static class RaceLevel
 {
 	static GameObject manager;
 
+	/// <summary>The barriers' physic material, an asset that the car prefabs' SparkManager also holds.</summary>
+	public static readonly PhysicMaterial wallMaterial = new PhysicMaterial { name = "Wall" };
+
 	public static void Register()
 	{
 		for (int levelIndex = 2; levelIndex <= 6; levelIndex++)
@@ -53,8 +56,7 @@ public static class RaceLevel
 		race.physicMaterials = new MyPhysicMaterial[] { new MyPhysicMaterial { physicMaterial = asphalt }, new MyPhysicMaterial { physicMaterial = grass } };
 		Node("Road", circuit, Vector3.zero).AddComponent<BoxCollider>().sharedMaterial = asphalt;
 		Node("Grass", circuit, Vector3.zero).AddComponent<BoxCollider>().sharedMaterial = grass;
-		// The barriers carry no physic material: SparkManager's wall material.
-		Node("Wall", circuit, new Vector3(-5, 0, 0)).AddComponent<BoxCollider>();
+		Node("Wall", circuit, new Vector3(-5, 0, 0)).AddComponent<BoxCollider>().sharedMaterial = wallMaterial;
 		Particles("StartParticles", circuit, ParticleColorChanger.ParticleType.StartRace);
 		Particles("FinishParticles", circuit, ParticleColorChanger.ParticleType.EndRace);
 

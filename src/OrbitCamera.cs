@@ -160,11 +160,11 @@ public class OrbitCamera : MonoBehaviour
 	            Touch touchOne = Input.GetTouch(1);
 		
 	            curDist = Vector2.Distance(touchZero.position, touchOne.position);
+	            lastDist = Vector2.Distance(touchZero.position - touchZero.deltaPosition, touchOne.position - touchOne.deltaPosition);
 		        if (curDist > lastDist)
 				distance -= Vector2.Distance(touchZero.deltaPosition, touchOne.deltaPosition)*pinchSpeed*0.01f;
 		        else
 				distance += Vector2.Distance(touchZero.deltaPosition, touchOne.deltaPosition)*pinchSpeed*0.01f;
-		        lastDist = curDist;
 			}else
 			{
 				if(Input.GetAxis("Mouse ScrollWheel")!= 0.0f)

@@ -77,12 +77,14 @@ public class RaceManager : MonoBehaviour {
         countryDetection = FindObjectOfType(typeof(CountryDetection)) as CountryDetection;		
 		uiRoot = FindObjectOfType( typeof(UIRoot) ) as UIRoot;
 		
-		// DEACTIVATE SPLASH SCREEN
-		persistentData.guiSplashTexture.texture = null;
-		
-		// DEACTIVATE LOADING & SAVING SCREENS
-		persistentData.guiLoadingTexture.gameObject.SetActive(false);
-		persistentData.guiSavingTexture.gameObject.SetActive(false);
+		if (persistentData != null) {
+			// DEACTIVATE SPLASH SCREEN
+			persistentData.guiSplashTexture.texture = null;
+			
+			// DEACTIVATE LOADING & SAVING SCREENS
+			persistentData.guiLoadingTexture.gameObject.SetActive(false);
+			persistentData.guiSavingTexture.gameObject.SetActive(false);
+		}
 		
 		// RESUME TIME AND SOUND, PAUSED WHEN A RACE WAS PAUSED, RESTARTED OR LEFT
 		DisablePauseMode();
@@ -214,7 +216,7 @@ public class RaceManager : MonoBehaviour {
 				endPoint.transform.parent = startPoint.transform.parent;
 				endPoint.transform.localScale = startPoint.transform.localScale;
 			}
-		    if (persistentData.tracks[persistentData.selectedTrack].inverseDirection == true) {
+		    if (persistentData != null && persistentData.tracks[persistentData.selectedTrack].inverseDirection == true) {
 		    	CheckPoint tempEndPoint = startPoint;
 		    	startPoint = endPoint;
 		    	endPoint = tempEndPoint;
@@ -236,7 +238,7 @@ public class RaceManager : MonoBehaviour {
 	}
 	
 	void Start(){		
-	    if( ! persistentData.paidVersion ) {
+	    if( persistentData && ! persistentData.paidVersion ) {
 			persistentData.HideBanner();
 		}
 		
@@ -372,7 +374,9 @@ public class RaceManager : MonoBehaviour {
 								
 						if (nextCheckPoint ==  endPoint && nextCheckPoint.passed == true) {
 							if ( currentLap == numberOfLaps){							
-								timeLeftTimer.gameObject.SetActive(false);															
+								if (timeLeftTimer != null) {
+									timeLeftTimer.gameObject.SetActive(false);
+								}
 								EndRace("RACE  ENDED!", true);
 							}
 							else {
@@ -553,18 +557,22 @@ public class RaceManager : MonoBehaviour {
 	}
 	
 	public void QuitRace() {
-		persistentData.submitScore = false;
-		persistentData.showLeaderBoardOnLevelLoad = false;
+		if (persistentData != null) {
+			persistentData.submitScore = false;
+			persistentData.showLeaderBoardOnLevelLoad = false;
+		}
 		AudioListener.pause = true;
 		LoadLevel(previousLevelIndex);
 	}
 
 	void LoadLevel(int level) {
-        // SET A RANDOM LOADING IMAGE
-        int randomIndex = Random.Range(0, persistentData.loadingImages.Length);
-        persistentData.guiSplashTexture.texture = Resources.Load(persistentData.loadingImages[randomIndex], typeof(Texture)) as Texture;
-        persistentData.guiLoadingTexture.gameObject.SetActive(true); 		
-		persistentData.ShowBanner();
+		if (persistentData != null) {
+			// SET A RANDOM LOADING IMAGE
+			int randomIndex = Random.Range(0, persistentData.loadingImages.Length);
+			persistentData.guiSplashTexture.texture = Resources.Load(persistentData.loadingImages[randomIndex], typeof(Texture)) as Texture;
+			persistentData.guiLoadingTexture.gameObject.SetActive(true);
+			persistentData.ShowBanner();
+		}
 		DestroyImmediate( playerCar );
 		playerCar = null;
 		uiRoot.gameObject.SetActive(false);

@@ -7,15 +7,11 @@ public class SparkManager : MonoBehaviour
 	private bool leftSparklesOn;
 	private bool rightSparklesOn;
 	
-	private PhysicMaterial wallMaterial;
+	public PhysicMaterial wallMaterial;
 	
 	// Use this for initialization
 	void Start () 
 	{
-		// This assigns the field to itself, so wallMaterial stays null and matches only colliders
-		// without a shared material.
-		this.wallMaterial = wallMaterial;
-
 		StopSparkles();
 	}
 	

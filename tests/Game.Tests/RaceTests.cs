@@ -93,9 +93,23 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
+	public void ARaceLevelStartedWithoutTheBootDataCountsDownAndRestarts()
+	{
+		Restart("Race3");
+		UnityHost.RunFrames(200);
+		Assert.Null(GameObject.Find("LoadingLabel"));
+		Assert.Equal("2", Label("Counter"));
+		race = Find<RaceManager>();
+		Run("click PauseButton", "click RestartButton");
+		Assert.NotSame(race, Find<RaceManager>());
+		Assert.Empty(UnityHost.errors);
+	}
+
+	[Fact]
 	public void LapsFollowTheCheckpointsAndTheWrongWayPassesNone()
 	{
 		Race(1);
+		race.timeLeftTimer = null;
 		Go();
 		Run("trigger CheckPoint1 exit", "trigger CheckPoint2 exit", "frames 5");
 		Assert.Null(GameObject.Find("EndPoint"));
