@@ -65,7 +65,7 @@ public class RaceManager : MonoBehaviour {
 	public CheckPoint[] checkPoints;
 	public CheckPoint nextCheckPoint;
 	
-	private int i = 0;
+	private int nextCheckPointIndex = 0;
 	private string formattedTime;
 	private bool  persistentDataUpdated = false;
 	
@@ -311,7 +311,7 @@ public class RaceManager : MonoBehaviour {
 				timerCountDown = timerCountDown - Time.deltaTime;
 				counter.gameObject.SetActive(true);
 				oldCount = count;
-				count = (int)Mathf.CeilToInt(timerCountDown);
+				count = Mathf.CeilToInt(timerCountDown);
 				if (oldCount != count) {
 					if (count > 0) {
 						counter.text = count + string.Empty;
@@ -356,15 +356,15 @@ public class RaceManager : MonoBehaviour {
 				// NEXT CHECKPOINT
 				if (startPoint != null) {
 					if (startPoint.passed == true) { 					
-						if (checkPoints.Length > 0 && i < checkPoints.Length) {
-							nextCheckPoint = checkPoints[i];
+						if (checkPoints.Length > 0 && nextCheckPointIndex < checkPoints.Length) {
+							nextCheckPoint = checkPoints[nextCheckPointIndex];
 							if (nextCheckPoint != null) {
 								if (nextCheckPoint.passed) {
-									i = i + 1;
+									nextCheckPointIndex = nextCheckPointIndex + 1;
 								}
 							}
 							else {
-								i = i + 1;
+								nextCheckPointIndex = nextCheckPointIndex + 1;
 							}							
 						}		
 						else {
@@ -380,7 +380,7 @@ public class RaceManager : MonoBehaviour {
 								EndRace("RACE  ENDED!", true);
 							}
 							else {
-								i = 0;
+								nextCheckPointIndex = 0;
 								ResetCheckPoints();								
 								currentLap = currentLap + 1;	
 								lapTimer = 0;
@@ -524,13 +524,13 @@ public class RaceManager : MonoBehaviour {
 					}
 				}			
 				else {
-		 			int drift = 0;
+		 			int cash = 0;
 		 			persistentData.submitScore = false;
 		 			persistentData.showLeaderBoardOnLevelLoad = false;
 					raceStatsManager.raceTime.text = "-";
 					raceStatsManager.racePoints.text =  "-";
 					raceStatsManager.totalPoints.text =  "-";
-	 				raceStatsManager.cashEarned.text = drift + "$" + " (Total: " + persistentData.cash + "$)";		
+	 				raceStatsManager.cashEarned.text = cash + "$" + " (Total: " + persistentData.cash + "$)";		
 					raceStatsManager.longestDrift.text = "-";
 					raceStatsManager.topDriftSpeed.text = "-";
 					raceStatsManager.biggestDriftAngle.text = "-";
@@ -598,8 +598,7 @@ public class RaceManager : MonoBehaviour {
         int minutes = intTime / 6000;
         int seconds = (intTime - minutes * 6000 ) / 100;
         int milliseconds = intTime - minutes * 6000 - seconds*100;
-        string formattedTime = (minutes < 10 ? "0" + minutes : minutes + string.Empty) + ":" +  (seconds < 10 ? "0" + seconds : seconds + string.Empty) + ":" +  (milliseconds < 10 ? "0" + milliseconds : milliseconds + string.Empty);
-       	return formattedTime;
+        return (minutes < 10 ? "0" + minutes : minutes + string.Empty) + ":" +  (seconds < 10 ? "0" + seconds : seconds + string.Empty) + ":" +  (milliseconds < 10 ? "0" + milliseconds : milliseconds + string.Empty);
     }	  
 
 	float RoundTo (float value, int precision){
@@ -607,7 +606,7 @@ public class RaceManager : MonoBehaviour {
 	  	for(int iterator = 1; iterator <= precision; iterator++){
 	    	baseValue *= 10;
 	  	}
-	  	return ((float)Mathf.Round(value * baseValue)) / ((float)baseValue);
+	  	return Mathf.Round(value * baseValue) / baseValue;
 	}
 	 
 }
