@@ -35,7 +35,7 @@ public class RaceAudioManager : MonoBehaviour {
 
 	private bool timerStarted;
 	private float timer;
-	private int i ;
+	private int musicIndex ;
 	private int randomIndex ;
 	private int nextRandomIndex;
 
@@ -165,9 +165,9 @@ public class RaceAudioManager : MonoBehaviour {
 			}
 			backgroundMusicSource.clip = backgroundMusic [randomIndex];
 		} else {
-			// In sequential mode the index i advances by one after each play, so tracks go in
+			// In sequential mode musicIndex advances by one after each play, so tracks go in
 			// array order.
-			backgroundMusicSource.clip = backgroundMusic [i];
+			backgroundMusicSource.clip = backgroundMusic [musicIndex];
 		}
 
 
@@ -183,7 +183,7 @@ public class RaceAudioManager : MonoBehaviour {
 
 
 		backgroundMusicSource.Play();
-		i++;
+		musicIndex++;
 	}
 
 	void Update ()
@@ -206,9 +206,9 @@ public class RaceAudioManager : MonoBehaviour {
 				if (!backgroundMusicSource.isPlaying){
 					// All tracks have played; with looping on, the playlist starts again from the
 					// first.
-					if (i == backgroundMusic.Length){
+					if (musicIndex == backgroundMusic.Length){
 						if( loopBackgroundMusic){
-							i = 0;
+							musicIndex = 0;
 							PlayMusic ();
 						}
 						
