@@ -181,8 +181,8 @@ public class MenuManager : MonoBehaviour
 	
 	// LEADERBOARD
 	private Query query;
-	private Query query1;
-	private Query query2;
+	private Query trackQuery;
+	private Query countryQuery;
 	private StorageService storageService ;
 	private string dbName ;
 	private string collectionName ;
@@ -948,23 +948,23 @@ public class MenuManager : MonoBehaviour
 	public void LoadOnlineLeaderboard(string countryCode = "")
 	{
 		loading = true;
-		query1 = QueryBuilder.Build("trackId",(object)persistentData.tracks[indexLead].id, Operator.EQUALS);
+		trackQuery = QueryBuilder.Build("trackId",persistentData.tracks[indexLead].id, Operator.EQUALS);
 		// An empty country code means the world board, which filters on track only. Otherwise the
 		// track and country filters are combined with AND.
 		if(countryCode != string.Empty)
 		{
-			query2 = QueryBuilder.Build("countryCode",(object)countryCode, Operator.EQUALS);
-			query = QueryBuilder.CompoundOperator(query1, Operator.AND, query2);
+			countryQuery = QueryBuilder.Build("countryCode",countryCode, Operator.EQUALS);
+			query = QueryBuilder.CompoundOperator(trackQuery, Operator.AND, countryQuery);
 		}
 		else
 		{
-			query = query1;
+			query = trackQuery;
 		}
 		
 		App42Log.SetDebug(true);
-		// The page size of 10 matches LEADERBOARD_CLONES_SIZE and the page step used by the
-		// pagination handlers. The results come back sorted by score, highest first.
-		storageService.FindDocsWithQueryPagingOrderBy( dbName, collectionName,query,10,
+		// One page is a row for each leaderboard clone, and the pagination handlers step by as many.
+		// The results come back sorted by score, highest first.
+		storageService.FindDocsWithQueryPagingOrderBy( dbName, collectionName,query,LEADERBOARD_CLONES_SIZE,
                                                             startingPoint,"score",OrderByType.DESCENDING,
 		new UnityLoadingCallBack(this));
 	}
@@ -1000,7 +1000,7 @@ public class MenuManager : MonoBehaviour
 		{
 			// When the page start has run past the filtered count, this steps back one page of 10.
 			// For example, with 23 scores and a start of 30, the start goes back to 20.
-			startingPoint-=10;
+			startingPoint-=LEADERBOARD_CLONES_SIZE;
 		}
 		
 		// LIMIT ITS VALUE TO 0
@@ -1121,7 +1121,7 @@ public class MenuManager : MonoBehaviour
 		// pending result.
 		if(!loading && !saving)
 		{
-			startingPoint -= 10;
+			startingPoint -= LEADERBOARD_CLONES_SIZE;
 			
 			// On page 0 the start is clamped and nothing reloads.
 			if(startingPoint < 0)
@@ -1150,7 +1150,7 @@ public class MenuManager : MonoBehaviour
 	{
 		if(!loading && !saving)
 		{
-			startingPoint += 10;
+			startingPoint += LEADERBOARD_CLONES_SIZE;
 			if(leaderboardOnlineWorldChk.isChecked)
 			{
 				LoadOnlineLeaderboard(string.Empty);
@@ -1969,10 +1969,8 @@ public class MenuManager : MonoBehaviour
 					
 					// SHOW LOADING SCREEN
 					nextLevelLoading = true;
-					// This local j hides the field j and is used only for the random loading
-					// image.
-					int j = UnityEngine.Random.Range(0, persistentData.loadingImages.Length);
-					persistentData.guiSplashTexture.texture = Resources.Load(persistentData.loadingImages[j], typeof(Texture)) as Texture;
+					int randomIndex = UnityEngine.Random.Range(0, persistentData.loadingImages.Length);
+					persistentData.guiSplashTexture.texture = Resources.Load(persistentData.loadingImages[randomIndex], typeof(Texture)) as Texture;
 					
 					// ENABLE LOADING TEXTURE
 					persistentData.guiLoadingTexture.gameObject.SetActive(true);
