@@ -100,12 +100,12 @@ public class OrbitCamera : MonoBehaviour
 				{
 					// Steers the yaw toward stopAngle at a speed that falls off within 5 degrees
 					// of it; a lower smoothFactor makes SmoothDamp follow faster.
-					float angle = Mathf.Abs(transform.eulerAngles.y - stopAngle);
+					float yawAngle = Mathf.Abs(transform.eulerAngles.y - stopAngle);
 					
-					if(angle > 1.0f)
+					if(yawAngle > 1.0f)
 					{
 						smoothFactor = 0.1f;
-						float factor = angle/5.0f;
+						float factor = yawAngle/5.0f;
 						if(factor>1.0f)
 						{
 							factor = 1.0f;
@@ -122,12 +122,12 @@ public class OrbitCamera : MonoBehaviour
 					
 					// Brings the pitch back toward 355 degrees, which is -5 degrees, with the same
 					// 5-degree falloff.
-					float angle2 = Mathf.Abs(transform.eulerAngles.x - 355.0f);
+					float pitchAngle = Mathf.Abs(transform.eulerAngles.x - 355.0f);
 					
-					if(angle2 > 1.0f)
+					if(pitchAngle > 1.0f)
 					{
 						
-						float factor = angle2/5.0f;
+						float factor = pitchAngle/5.0f;
 						if(factor>1.0f)
 						{
 							factor = 1.0f;

@@ -46,7 +46,7 @@ public class OrbitCamera_old : MonoBehaviour {
 	
 	public Camera view;
 	public Vector2 additionalRotation;
-	private Vector3 _storedMouseDelta = (Vector3)Vector2.zero;
+	private Vector3 _storedMouseDelta = Vector3.zero;
 	private bool _captureOrbit;
 	private Vector3 _previousMousePosition = new Vector3();
 	
@@ -62,14 +62,14 @@ public class OrbitCamera_old : MonoBehaviour {
 		
 		tiltAngle = initAngles.y;
 		
-		_storedMouseDelta = (Vector3)Vector2.zero;
+		_storedMouseDelta = Vector3.zero;
 	}
 	
 	void Update () {
 		
 		if(Input.GetMouseButtonDown(0)){
 			_captureOrbit = true;
-			_storedMouseDelta = (Vector3)Vector2.zero;
+			_storedMouseDelta = Vector3.zero;
 			_previousMousePosition = Input.mousePosition;
 		}
 		if(Input.GetMouseButtonUp(0)){
@@ -116,11 +116,11 @@ public class OrbitCamera_old : MonoBehaviour {
 		if(_storedMouseDelta.sqrMagnitude > 0.0001f || Vector2.SqrMagnitude(additionalRotation) > 0.00001f){
 			// additionalRotation is used up at about 5 times its value per second, never more than
 			// all of it in one frame.
-			float tt1 = additionalRotation.x * Mathf.Min(Time.deltaTime * 5,1);
-			additionalRotation.x -= tt1;
+			float usedRotationX = additionalRotation.x * Mathf.Min(Time.deltaTime * 5,1);
+			additionalRotation.x -= usedRotationX;
 		
-			float tt2 = additionalRotation.y * Mathf.Min(Time.deltaTime * 5,1);
-			additionalRotation.y -= tt2;
+			float usedRotationY = additionalRotation.y * Mathf.Min(Time.deltaTime * 5,1);
+			additionalRotation.y -= usedRotationY;
 			
 			azimuthAngle += additionalRotation.x + _storedMouseDelta.x / Screen.width * rotationSpeed;
 			// Keeps the azimuth in the range -180 to 180, which UpdateView uses to pick a side.
