@@ -116,7 +116,7 @@ public class ReplayController_ : MonoBehaviour
         m_snapIdx = index; 
         // Converts a snap index to playback time. For example, index 10 at 0.02 s per step gives
         // 10 * 20 * 0.02 = 4 s.
-        m_playbackTimeSum = (float)(((float)m_snapIdx)*Time.fixedDeltaTime*(double)ReplayController_.c_updateSkip);
+        m_playbackTimeSum = (float)(m_snapIdx*Time.fixedDeltaTime*(double)ReplayController_.c_updateSkip);
         m_state = eRecorderState.state_playing;
     }
 
