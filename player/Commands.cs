@@ -129,14 +129,14 @@ public class Commands
 	static GameObject Find(string name)
 	{
 		GameObject go = GameObject.Find(name);
-		string[] nth = name.Split(new char[] { '/' }, 2);
-		int hash = nth[0].LastIndexOf('#'), ordinal;
+		string[] pathParts = name.Split(new char[] { '/' }, 2);
+		int hash = pathParts[0].LastIndexOf('#'), ordinal;
 		// NAME#N: the Nth active object of that name (as `show` lists them), when objects share a name.
-		if (go == null && hash > 0 && int.TryParse(nth[0].Substring(hash + 1), out ordinal))
+		if (go == null && hash > 0 && int.TryParse(pathParts[0].Substring(hash + 1), out ordinal))
 		{
-			go = UnityHost.SceneObjects().Where(g => g.name == nth[0].Substring(0, hash) && g.activeInHierarchy).ElementAtOrDefault(ordinal - 1);
-			Transform t = go == null || nth.Length == 1 ? null : go.transform.Find(nth[1]);
-			go = nth.Length == 1 ? go : t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
+			go = UnityHost.SceneObjects().Where(g => g.name == pathParts[0].Substring(0, hash) && g.activeInHierarchy).ElementAtOrDefault(ordinal - 1);
+			Transform t = go == null || pathParts.Length == 1 ? null : go.transform.Find(pathParts[1]);
+			go = pathParts.Length == 1 ? go : t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
 		}
 		if (go == null && name.Contains("/"))
 		{
