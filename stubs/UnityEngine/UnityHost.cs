@@ -401,15 +401,15 @@ namespace UnityEngine
 			{
 				if (c is Transform || c.destroyed)
 					continue;
-				Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
-				cc.gameObject = copy;
-				copy.components.Add(cc);
-				map[c] = cc;
+				Component componentCopy = (Component)Activator.CreateInstance(c.GetType(), true);
+				componentCopy.gameObject = copy;
+				copy.components.Add(componentCopy);
+				map[c] = componentCopy;
 			}
 			foreach (Transform child in source.transform.children)
 				CloneTree(child.gameObject, copy.transform, map);
-			foreach (Component cc in copy.components)
-				ComponentAdded(cc);
+			foreach (Component componentCopy in copy.components)
+				ComponentAdded(componentCopy);
 			return copy;
 		}
 
