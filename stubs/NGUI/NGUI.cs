@@ -71,17 +71,17 @@ public class UISlider : MonoBehaviour
 {
 	public GameObject eventReceiver;
 	public string functionName = "OnSliderChange";
-	float value = 1f;
+	float currentValue = 1f;
 
 	public float sliderValue
 	{
-		get { return value; }
+		get { return currentValue; }
 		set
 		{
 			float v = Mathf.Clamp01(value);
-			if (v == this.value)
+			if (v == currentValue)
 				return;
-			this.value = v;
+			currentValue = v;
 			if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
 				eventReceiver.SendMessage(functionName, v, SendMessageOptions.DontRequireReceiver);
 		}
