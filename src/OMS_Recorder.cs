@@ -85,7 +85,7 @@ public class OMS_Recorder : MonoBehaviour
 	private int buttonPosX = 0;
 	private int buttonPosY = 0;
 	private int defaultButtonSize = 100;
-	private int tempInt;
+	private int sliderIndex;
 	private bool errorStatus = false;
 	private string errorMessage = string.Empty;
 	private string errorMessageHeader = "Object Motion Studio Recorder Error:";
@@ -692,7 +692,7 @@ public class OMS_Recorder : MonoBehaviour
 		else if (playMode)
 		{
 			// The readout uses the slider value from the last frame, cast down to a whole index.
-			tempInt = (int)sliderPosition;
+			sliderIndex = (int)sliderPosition;
 
 			// display the clock time for the playback in the box above the player control
 			GUI.Box(new Rect(buttonPosX - 50, buttonPosY - 62 - 4, 200, 24), string.Empty);
@@ -704,7 +704,7 @@ public class OMS_Recorder : MonoBehaviour
 				GUI.Label(new Rect(buttonPosX - 46, buttonPosY - 64, 60, 24), TimeToString(dataTime[playbackIndex]));
 			}
 			GUI.skin.label.alignment = TextAnchor.UpperRight;
-			GUI.Label(new Rect(buttonPosX - 10, buttonPosY - 64, 154, 24), tempInt.ToString() + "/" + (dataCount - 1).ToString());
+			GUI.Label(new Rect(buttonPosX - 10, buttonPosY - 64, 154, 24), sliderIndex.ToString() + "/" + (dataCount - 1).ToString());
 			GUI.skin.label.alignment = TextAnchor.UpperLeft;
 
 			// position slider
@@ -789,15 +789,15 @@ public class OMS_Recorder : MonoBehaviour
 				{
 					// turn on the SmoothFollow script attached to the camera
 					cameraPosition = 2;
-					OMS_SmoothFollow script = (OMS_SmoothFollow)playbackCamera.GetComponent(typeof(OMS_SmoothFollow));
+					OMS_SmoothFollow smoothFollow = (OMS_SmoothFollow)playbackCamera.GetComponent(typeof(OMS_SmoothFollow));
 					
-					if (script != null)
+					if (smoothFollow != null)
 					{
-						script.TurnOn();
+						smoothFollow.TurnOn();
 						
 						// Without a target only a message is shown, and the distance and height
 						// sliders are not drawn.
-						if (!script.CheckCameraTarget())
+						if (!smoothFollow.CheckCameraTarget())
 						{
 							smoothFollowNoTarget = true;
 						}
@@ -1268,11 +1268,11 @@ public class OMS_Recorder : MonoBehaviour
 			playbackCamera.transform.localRotation = savedCameraRotation;
 		}
 		
-		OMS_SmoothFollow script = (OMS_SmoothFollow)playbackCamera.GetComponent(typeof(OMS_SmoothFollow));
+		OMS_SmoothFollow smoothFollow = (OMS_SmoothFollow)playbackCamera.GetComponent(typeof(OMS_SmoothFollow));
 		
-		if (script != null)
+		if (smoothFollow != null)
 		{
-			script.TurnOff();
+			smoothFollow.TurnOff();
 		}
 		
 		cameraPosition = 0;
@@ -1505,21 +1505,21 @@ public class OMS_Recorder : MonoBehaviour
 	
 	private void SetSmoothFollowCameraDistance()
 	{
-		OMS_SmoothFollow script = (OMS_SmoothFollow)playbackCamera.GetComponent(typeof(OMS_SmoothFollow));
+		OMS_SmoothFollow smoothFollow = (OMS_SmoothFollow)playbackCamera.GetComponent(typeof(OMS_SmoothFollow));
 		
-		if (script != null)
+		if (smoothFollow != null)
 		{
-			script.SetFollowDistance(smoothFollowCameraDistance);
+			smoothFollow.SetFollowDistance(smoothFollowCameraDistance);
 		}
 	}
 	
 	private void SetSmoothFollowCameraHeight()
 	{
-		OMS_SmoothFollow script = (OMS_SmoothFollow)playbackCamera.GetComponent(typeof(OMS_SmoothFollow));
+		OMS_SmoothFollow smoothFollow = (OMS_SmoothFollow)playbackCamera.GetComponent(typeof(OMS_SmoothFollow));
 		
-		if (script != null)
+		if (smoothFollow != null)
 		{
-			script.SetFollowHeight(smoothFollowCameraHeight);
+			smoothFollow.SetFollowHeight(smoothFollowCameraHeight);
 		}
 	}
 	
