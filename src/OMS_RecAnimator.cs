@@ -76,7 +76,7 @@ public class OMS_RecAnimator : MonoBehaviour {
 	private bool previewChangesMade = false;				//Did the user change anything like adding or changing keyframes?
 	
 	private bool keyframeDataAvaiable = false;				//Status for loading keyframe data from disk.
-	private bool createKeyframeOnSet2 = false;				//Needed for dual functions.
+	private bool loadKeyframeOnSet = false;				//Needed for dual functions.
 	
 	private int prevCurrentIndex = -1;						//Placeholder for comparing index numbers.
 	
@@ -131,8 +131,8 @@ public class OMS_RecAnimator : MonoBehaviour {
 	private int clipListPanelPosY = 200;					//
 	private int clipsListButtonWidth = 180;					//Control size of animation list panel here.
 	
-	private Rect windowRect2 = new Rect(0,0,0,0);			//Animation list panel values.
-	private Vector2 scrollPosition2 = Vector2.zero;			//
+	private Rect clipListWindowRect = new Rect(0,0,0,0);			//Animation list panel values.
+	private Vector2 clipListScrollPosition = Vector2.zero;			//
 	private string playableLabel = string.Empty;			//Title of the animation list panel.
 	
 	private bool suppressAnimationList = false;				//Optional for tutorial sections where user is not required to worry about saving animation data.
@@ -565,7 +565,7 @@ public class OMS_RecAnimator : MonoBehaviour {
 					} else {
 						playableLabel = "Global Animations";
 					}
-					windowRect2 = GUI.Window(0, windowRect2, AnimationListWindow, playableLabel, GUI.skin.GetStyle("window"));
+					clipListWindowRect = GUI.Window(0, clipListWindowRect, AnimationListWindow, playableLabel, GUI.skin.GetStyle("window"));
 				}
 			}
 		}
@@ -635,7 +635,7 @@ public class OMS_RecAnimator : MonoBehaviour {
 		//Indicate something despite 'Hide GUI' being true (very fast operations).
 		if(createKeyframeOnSet == true) {
 			GUI.Box(new Rect(Screen.width/2, Screen.height/2, 100, 24), "Adding...");
-		} else if(createKeyframeOnSet2 == true) {
+		} else if(loadKeyframeOnSet == true) {
 			GUI.Box(new Rect(Screen.width/2, Screen.height/2, 100, 24), "Loading...");
 		}
 		
@@ -970,7 +970,7 @@ public class OMS_RecAnimator : MonoBehaviour {
 		
 		//Meet up outside of the loop with index++ and track next time when index = tempData.Count.
 		autoIndex = -1;
-		createKeyframeOnSet2 = true;
+		loadKeyframeOnSet = true;
 		LoadKeyframeDataFromFile();
 	}
 	
@@ -988,7 +988,7 @@ public class OMS_RecAnimator : MonoBehaviour {
 			}
 		} else {
 			//We're done.
-			createKeyframeOnSet2 = false;
+			loadKeyframeOnSet = false;
 			hintStatus = true;
 			if(keyframeCount == 0) {
 				hintMessage = "No keyframes were added";
@@ -1089,7 +1089,7 @@ public class OMS_RecAnimator : MonoBehaviour {
 			AddKeyframeArrow(keyframeArrow, currentIndex);
 						
 			//Check for new first or last keyframe
-			if(!createKeyframeOnSet && !createKeyframeOnSet2) {
+			if(!createKeyframeOnSet && !loadKeyframeOnSet) {
 				SwapArrowForSelectedArrow(currentIndex, currentPlaybackPosition);
 				CheckFirstAndLast(currentIndex);
 			}
@@ -1587,7 +1587,7 @@ public class OMS_RecAnimator : MonoBehaviour {
 		if(height <= 100) {
 			height = 100;
 		}
-		windowRect2 = new Rect(Screen.width - clipsListButtonWidth - 54, clipListPanelPosY - 26, clipsListButtonWidth + 48, height);	//Full height.
+		clipListWindowRect = new Rect(Screen.width - clipsListButtonWidth - 54, clipListPanelPosY - 26, clipsListButtonWidth + 48, height);	//Full height.
 	}
 	
 	private void PlayAnimation(string clipName) {
@@ -1668,7 +1668,7 @@ public class OMS_RecAnimator : MonoBehaviour {
 	/// Recheck the first and last keyframes in the list for keeping effort level low on converting animation clips into videos (specific keyframe ranges can be time-saving).
 	/// </summary>
 	private void RecheckFirstAndLast() {
-		int intValue = 0;
+		int keyframeIndex = 0;
 		
 		//Set beginners.
 		firstKeyframe = dataCount;
@@ -1677,12 +1677,12 @@ public class OMS_RecAnimator : MonoBehaviour {
 		//Enumerate and apply if valid.
 		IDictionaryEnumerator enumerator = keyframeHashtable.GetEnumerator();
 		while(enumerator.MoveNext()) {
-			if(int.TryParse(enumerator.Key.ToString(), out intValue)) {
-				if(intValue < firstKeyframe) {
-					firstKeyframe = intValue;
+			if(int.TryParse(enumerator.Key.ToString(), out keyframeIndex)) {
+				if(keyframeIndex < firstKeyframe) {
+					firstKeyframe = keyframeIndex;
 				}
-				if(intValue > lastKeyframe) {
-					lastKeyframe = intValue;
+				if(keyframeIndex > lastKeyframe) {
+					lastKeyframe = keyframeIndex;
 				}
 			}
 		}
@@ -1805,7 +1805,7 @@ public class OMS_RecAnimator : MonoBehaviour {
 		if(scrollHeight < 20 || animationClipCount == 0) {
 			scrollHeight = 20;
 		}
-		scrollPosition2 = GUILayout.BeginScrollView(scrollPosition2, GUILayout.Width(clipsListButtonWidth + 18), GUILayout.Height(scrollHeight));
+		clipListScrollPosition = GUILayout.BeginScrollView(clipListScrollPosition, GUILayout.Width(clipsListButtonWidth + 18), GUILayout.Height(scrollHeight));
 		for(int i=0; i<animationClipCount; i++) {
 			//Where animationClipList[i] is simple, readable label beginning with Object Name
 			if(GUILayout.Button(animationClipList[i])) {
@@ -1828,7 +1828,7 @@ public class OMS_RecAnimator : MonoBehaviour {
 	/// </param>
 	private void SetDiskIOSaveKeyframeData(bool status) {
 		// Loading from file does not notify OMS_DiskIO, so that data is not flagged as changed.
-		if(createKeyframeOnSet2) {	//Don't set status if loading keyframes from file.
+		if(loadKeyframeOnSet) {	//Don't set status if loading keyframes from file.
 			return;
 		}
 
@@ -1926,7 +1926,7 @@ public class OMS_RecAnimator : MonoBehaviour {
 
 			AutoGenerateKeyframe();
 			
-		} else if(createKeyframeOnSet2 == true) {
+		} else if(loadKeyframeOnSet == true) {
 
 			//Every stored keyframe is restored, also one that holds the pose of the one before (a pause).
 			AddKeyframeMarker();
