@@ -460,8 +460,8 @@ public class OMS_DiskIO : MonoBehaviour
 									{
 										float lineF1, lineF2, lineF3;
 										Vector3 position;
-										float qLineF4= 0.0f, qLineF5;
-										int qLineF6;
+										float rotationW= 0.0f, time;
+										int keyframe;
 										Quaternion rotation;
 										
 										// Attempt to parse data as float to validate data
@@ -494,20 +494,20 @@ public class OMS_DiskIO : MonoBehaviour
 											{
 												error = true;
 											}
-											else if (Single.TryParse(lineItems[6], NumberStyles.Float, CultureInfo.InvariantCulture, out qLineF4)==false)
+											else if (Single.TryParse(lineItems[6], NumberStyles.Float, CultureInfo.InvariantCulture, out rotationW)==false)
 											{
 												error = true;
 											}
 											else
 											{
-												rotation = new Quaternion(lineF1, lineF2, lineF3, qLineF4);
+												rotation = new Quaternion(lineF1, lineF2, lineF3, rotationW);
 												
 												// Attempt to parse data as float to validate data
-												if(Single.TryParse(lineItems[7], NumberStyles.Float, CultureInfo.InvariantCulture, out qLineF5)==false)
+												if(Single.TryParse(lineItems[7], NumberStyles.Float, CultureInfo.InvariantCulture, out time)==false)
 												{
 													error = true;
 												}
-		                                        else if(Int32.TryParse(lineItems[8], out qLineF6) == false)
+		                                        else if(Int32.TryParse(lineItems[8], out keyframe) == false)
 		                                        {
 		                                            error = true;
 		                                        }
@@ -517,12 +517,12 @@ public class OMS_DiskIO : MonoBehaviour
 		                                            // recorder as -1, and any such record marks the
 		                                            // loaded data as having keyframes. Any other integer
 		                                            // is passed through unchanged.
-		                                            if (qLineF6 == 1)
+		                                            if (keyframe == 1)
 		                                            {                                                
 		                                                hasKeyframeData = true;
-		                                                qLineF6 = -1;
+		                                                keyframe = -1;
 		                                            }
-		                                            recorder.AddDataPoint(position, rotation, qLineF5, qLineF6);
+		                                            recorder.AddDataPoint(position, rotation, time, keyframe);
 		                                        }
 											}
 										}
@@ -889,12 +889,12 @@ public class OMS_DiskIO : MonoBehaviour
 
 	private void KeyframeDataAvailable(bool keyframeDataAvailable)
 	{
-		OMS_RecAnimator RecAnimator = this.GetComponent<OMS_RecAnimator>();
-		if (RecAnimator != null)
+		OMS_RecAnimator recAnimator = this.GetComponent<OMS_RecAnimator>();
+		if (recAnimator != null)
 		{
-			if (RecAnimator.enabled == true)
+			if (recAnimator.enabled == true)
 			{
-				RecAnimator.KeyframeDataAvailable(keyframeDataAvailable);
+				recAnimator.KeyframeDataAvailable(keyframeDataAvailable);
 			}
 		}
 	}
