@@ -237,7 +237,7 @@ public class OMS_Website : MonoBehaviour {
 		Vector3 objectPosition;								// Stores position
 		Quaternion objectOrientation;						// Stores orientation
 		float currentTime;									// Used to read in the data
-		int heldState;										// Used to read in the data
+		int keyframe;										// Used to read in the data
 		bool parseError = false;							// Flag specifying whether a parse error has occurred
 
 		// Reset the log file name and time in the control panel
@@ -398,14 +398,14 @@ public class OMS_Website : MonoBehaviour {
 									{
 										parseError = true;
 									}
-									else if(!int.TryParse(currentRecord[8], out heldState))
+									else if(!int.TryParse(currentRecord[8], out keyframe))
 									{
 										parseError = true;
 									}
 									else
 									{	
 										// Add data point
-										omsr.AddDataPoint(objectPosition, objectOrientation, currentTime, heldState);
+										omsr.AddDataPoint(objectPosition, objectOrientation, currentTime, keyframe);
 									}
 								}
 							}
