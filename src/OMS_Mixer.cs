@@ -61,7 +61,7 @@ public class OMS_Mixer: MonoBehaviour
 
     private int buttonPosX;								//Calculated button position.
     private int buttonPosY;								//Calculated button position.
-    private int tempInt;								//A place holder.
+    private int sliderIndex;							//Whole-number index of the time slider thumb.
     private string displayTotalTime = string.Empty;		//A formatted time string.
 
     private float startTime = 0.0f;						//Time when recording begins. All other records measured from this point.
@@ -406,7 +406,7 @@ public class OMS_Mixer: MonoBehaviour
         else if (playMode == true)
         {
             // The whole-number part of the slider is the index shown in the counter.
-            tempInt = (int)sliderPosition;
+            sliderIndex = (int)sliderPosition;
 
             GUI.Box(new Rect(buttonPosX - 50, buttonPosY - 66, 200, 24), string.Empty);
 
@@ -418,7 +418,7 @@ public class OMS_Mixer: MonoBehaviour
             }
 
             GUI.skin.label.alignment = TextAnchor.UpperRight;
-            GUI.Label(new Rect(buttonPosX - 10, buttonPosY - 64, 154, 24), tempInt.ToString() + "/" + (dataCount - 1).ToString());
+            GUI.Label(new Rect(buttonPosX - 10, buttonPosY - 64, 154, 24), sliderIndex.ToString() + "/" + (dataCount - 1).ToString());
             GUI.skin.label.alignment = TextAnchor.UpperLeft;			//Reset to default
 
             //Display time slider
@@ -671,17 +671,17 @@ public class OMS_Mixer: MonoBehaviour
     /// </summary>
     private void FindAllRecordingObjects()
     {
-        OMS_Recorder tscript = null;
-        OMS_DiskIO dscript = null;
-        bool tAutoPlay = false;
-        bool tLoopPlayback = false;
+        OMS_Recorder recorder = null;
+        OMS_DiskIO diskIO = null;
+        bool mixerIOAutoPlay = false;
+        bool mixerIOLoopPlayback = false;
 
         //Grab script reference for auto play settings
         OMS_MixerIO mixerScript = gameObject.GetComponent<OMS_MixerIO>();
         if (mixerScript != null)
         {
-            tAutoPlay = mixerScript.autoPlay;
-            tLoopPlayback = mixerScript.loopPlayback;
+            mixerIOAutoPlay = mixerScript.autoPlay;
+            mixerIOLoopPlayback = mixerScript.loopPlayback;
         }
 
         //Find all game objects named "OMS_Parent" in the scene
@@ -693,34 +693,34 @@ public class OMS_Mixer: MonoBehaviour
             {
                 if (o.name == "OMS_Parent")
                 {
-                    tscript = o.GetComponent<OMS_Recorder>();
-                    if (tscript != null)
+                    recorder = o.GetComponent<OMS_Recorder>();
+                    if (recorder != null)
                     {
-                        parentRS.Add(tscript);
+                        parentRS.Add(recorder);
                         parentRSCount++;
 
                         //Set playback as looping
-                        tscript.loopPlayback = loopPlayback;
+                        recorder.loopPlayback = loopPlayback;
 
                         //Override the next scene autoload and set to pause on last frame
-                        tscript.pauseAutoNextScene = pauseAutoNextScene;
+                        recorder.pauseAutoNextScene = pauseAutoNextScene;
 
                         //Set auto save during recording mode
-                        tscript.autoSave = autoSave;
+                        recorder.autoSave = autoSave;
 
                         //Set auto record on start
-                        tscript.recordOnStart = recordOnStart;
+                        recorder.recordOnStart = recordOnStart;
 
-                        recordingScript.Add(tscript);
+                        recordingScript.Add(recorder);
 
-                        dscript = o.gameObject.GetComponent<OMS_DiskIO>();
-                        if (dscript != null)
+                        diskIO = o.gameObject.GetComponent<OMS_DiskIO>();
+                        if (diskIO != null)
                         {
-                            recordingIOScript.Add(dscript);
+                            recordingIOScript.Add(diskIO);
 
                             //Set auto play
-                            dscript.autoPlay = tAutoPlay;
-                            dscript.loopPlayback = tLoopPlayback;
+                            diskIO.autoPlay = mixerIOAutoPlay;
+                            diskIO.loopPlayback = mixerIOLoopPlayback;
                         }
                         else
                         {
@@ -741,32 +741,32 @@ public class OMS_Mixer: MonoBehaviour
                         {
                             if (t.name == "OMS_Child")
                             {
-                                tscript = t.gameObject.GetComponent<OMS_Recorder>();
-                                if (tscript != null)
+                                recorder = t.gameObject.GetComponent<OMS_Recorder>();
+                                if (recorder != null)
                                 {
-                                    recordingScript.Add(tscript);
+                                    recordingScript.Add(recorder);
                                     recordingScriptCount++;
 
                                     //Set playback as looping
-                                    tscript.loopPlayback = loopPlayback;
+                                    recorder.loopPlayback = loopPlayback;
 
                                     //Override the next scene autoload and set to pause on last frame
-                                    tscript.pauseAutoNextScene = pauseAutoNextScene;
+                                    recorder.pauseAutoNextScene = pauseAutoNextScene;
 
                                     //Set auto save during recording mode
-                                    tscript.autoSave = autoSave;
+                                    recorder.autoSave = autoSave;
 
                                     //Set auto record on start
-                                    tscript.recordOnStart = recordOnStart;
+                                    recorder.recordOnStart = recordOnStart;
 
-                                    dscript = t.gameObject.GetComponent<OMS_DiskIO>();
-                                    if (dscript != null)
+                                    diskIO = t.gameObject.GetComponent<OMS_DiskIO>();
+                                    if (diskIO != null)
                                     {
-                                        recordingIOScript.Add(dscript);
+                                        recordingIOScript.Add(diskIO);
 
                                         //Set auto play
-                                        dscript.autoPlay = tAutoPlay;
-                                        dscript.loopPlayback = tLoopPlayback;
+                                        diskIO.autoPlay = mixerIOAutoPlay;
+                                        diskIO.loopPlayback = mixerIOLoopPlayback;
                                     }
                                     else
                                     {
