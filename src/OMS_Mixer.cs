@@ -200,7 +200,7 @@ public class OMS_Mixer: MonoBehaviour
                     {
                         // A positive speed skips that many records each frame. At speed 3 the
                         // index goes 0, 3, 6 and is clamped to the last record.
-                        playbackIndex = playbackIndex + (int) playbackSpeed;
+                        playbackIndex = playbackIndex + playbackSpeed;
                         if (playbackIndex >= dataCount)
                         {
                             playbackIndex = (dataCount - 1);
@@ -283,8 +283,7 @@ public class OMS_Mixer: MonoBehaviour
                 {
                     errorMessage = "Manual restart required";
                 }
-                int mouseButtonNum = 0;
-                if (Input.GetMouseButtonDown(mouseButtonNum) == true)
+                if (Input.GetMouseButtonDown(0) == true)
                 {
                     errorMessage = "Manual restart required";
                 }
@@ -902,9 +901,7 @@ public class OMS_Mixer: MonoBehaviour
         displayMinutes = (int)(timeSinceStart / 60);
         displaySeconds = (int)(timeSinceStart % 60);
         displayDecimal = (int)(timeSinceStart * 10 % 10);
-        string timeString = string.Format("{0:00}:{1:00}:{2:00}", displayMinutes, displaySeconds, displayDecimal);
-
-        return timeString;
+        return string.Format("{0:00}:{1:00}:{2:00}", displayMinutes, displaySeconds, displayDecimal);
     }
 
     private void EnableMainCamera(bool enable)
@@ -1289,7 +1286,7 @@ public class OMS_Mixer: MonoBehaviour
         {
             // playbackIndex is used to index dataKeyframe without a bounds check, so it must be
             // within the recorded data when this runs.
-            animatorScript.SetCurrentIndex(playbackIndex, (int)dataKeyframe[playbackIndex], sliderPosition);
+            animatorScript.SetCurrentIndex(playbackIndex, dataKeyframe[playbackIndex], sliderPosition);
         }
     }
 
