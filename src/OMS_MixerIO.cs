@@ -289,7 +289,7 @@ public class OMS_MixerIO : MonoBehaviour {
 
 	void LoadData() {
 		// load data into an array
-		bool isFileSuspect = true;
+		bool loadSucceeded = true;
 		string line;
 		int arrayCount = 0;
 		int i = 0;
@@ -386,25 +386,24 @@ public class OMS_MixerIO : MonoBehaviour {
 		sr.Close();
 
 		if (stopParsing) {
-			isFileSuspect = false;
+			loadSucceeded = false;
 			errorStatus = true;
 			errorMessage = "Parse error while processing file";
 			FileLoadError();
 		}
 		else if (errorStatus) {
-			isFileSuspect = false;
+			loadSucceeded = false;
 			FileLoadError();
 		}
 		else if ((arrayCount == 0) && (!errorStatus)) {
-			isFileSuspect = false;
+			loadSucceeded = false;
 			errorStatus = true;
 			errorMessage = "Unable to use data in file (ERR5)";
 			FileLoadError();
 		}
 				
-		// Despite its name, isFileSuspect stays true only when the load succeeded; every failure
-		// path above sets it false.
-		if (isFileSuspect) {
+		// Every failure path above sets loadSucceeded false.
+		if (loadSucceeded) {
 			okToSave = false;
 			okToSaveAs = true;
 			fileDataSaved = true;
@@ -659,7 +658,7 @@ public class OMS_MixerIO : MonoBehaviour {
 			sw.WriteLine(tmpStr);
 			// write the data
 			for (int i=0; i<count; i++) {
-				tmpTime = (float) mixer.GetDataTime(i);
+				tmpTime = mixer.GetDataTime(i);
 				tmpFrame = mixer.GetDataKeyframe(i);
 				tmpStr = tmpTime.ToString(CultureInfo.InvariantCulture) + "," + tmpFrame.ToString();
 				sw.WriteLine(tmpStr);
@@ -830,9 +829,9 @@ public class OMS_MixerIO : MonoBehaviour {
 	}
 	
 	// called by Mixer to hide gui display
-	public void HidePanel(bool showPanel) {
+	public void HidePanel(bool hide) {
 		// A true argument hides the panel.
-		hidePanel = showPanel;
+		hidePanel = hide;
 	}
 
 	// clears filename and path
