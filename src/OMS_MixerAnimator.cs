@@ -56,7 +56,7 @@ public class OMS_MixerAnimator : MonoBehaviour
     private GameObject keyframeEmpty = null;
 
     private bool keyframeDataAvaiable = false;
-    private bool createKeyframeOnSet2 = false;
+    private bool loadKeyframeOnSet = false;
     private int currentIndex = 0;
     private int currentKeyframe = 0;
     private int dataCount = 0;
@@ -266,8 +266,7 @@ public class OMS_MixerAnimator : MonoBehaviour
             }
         }
 
-        // HidePanel sets hidePanel to its argument, so passing true hides the panel despite the
-        // parameter name.
+        // HidePanel sets hidePanel to its argument, so passing true hides the panel.
         if ((hidePanel) || (hidePanelFromPlayer)) //if panel is hidden or user must hide it from playing OMS_Mixier scrip
         {
             return;
@@ -509,7 +508,7 @@ public class OMS_MixerAnimator : MonoBehaviour
         {
             GUI.Box(new Rect(Screen.width / 2, Screen.height / 2, 100, 24), "Adding...");
         }
-        else if (createKeyframeOnSet2)
+        else if (loadKeyframeOnSet)
         {
             GUI.Box(new Rect(Screen.width / 2, Screen.height / 2, 100, 24), "Loading...");
         }
@@ -832,7 +831,7 @@ public class OMS_MixerAnimator : MonoBehaviour
         // This starts at -1 because LoadKeyframeDataFromFile adds one before its first use, so
         // index 0 of tempKeyframe is visited first.
         autoIndex = -1;
-        createKeyframeOnSet2 = true;
+        loadKeyframeOnSet = true;
         LoadKeyframeDataFromFile();
     }//LoadKeyframeDataFromFilePrep
 
@@ -856,7 +855,7 @@ public class OMS_MixerAnimator : MonoBehaviour
         }
         else
         {
-            createKeyframeOnSet2 = false;
+            loadKeyframeOnSet = false;
 
             hintStatus = true;
             if (keyframeCount == 0)
@@ -890,7 +889,7 @@ public class OMS_MixerAnimator : MonoBehaviour
 
     private void CreateObjectAnimations()
     {
-        GameObject objectToRecord;
+        GameObject parentObject;
 
         int rsCount = 0;
 
@@ -914,7 +913,7 @@ public class OMS_MixerAnimator : MonoBehaviour
 
             if (currentRecorderScript != null)
             {
-                objectToRecord = currentRecorderScript.gameObject;
+                parentObject = currentRecorderScript.gameObject;
 
                 CreateAnimationClip();
 
@@ -928,7 +927,7 @@ public class OMS_MixerAnimator : MonoBehaviour
                 parentName = objectToRecordName;
                 parentAnimationTargetAnim = animationTargetAnim;
 
-                foreach (Transform child in objectToRecord.transform)
+                foreach (Transform child in parentObject.transform)
                 {
                     if (child.name == "OMS_Child")
                     {
@@ -1024,7 +1023,7 @@ public class OMS_MixerAnimator : MonoBehaviour
                 // During auto or load loops the selected-arrow swap and the first/last update are
                 // skipped. Loading calls RecheckFirstAndLast at the end; the auto loop only adds
                 // points between the existing end marks, so those stay valid.
-                if ((!createKeyframeOnSet) && (!createKeyframeOnSet2))
+                if ((!createKeyframeOnSet) && (!loadKeyframeOnSet))
                 {
                     SwapArrowForSelectedArrow(currentIndex, currentPlaybackPosition);
                     CheckFirstAndLast(currentIndex);
@@ -1414,14 +1413,14 @@ public class OMS_MixerAnimator : MonoBehaviour
         // For example, a 980 px slider with 2 px padding on each side and 488 data points gives 2
         // px per frame.
         float pixelPerFrame = (playbackSliderWidth - offset.left - offset.right) / (float)dataCount;
-        float ppf = playbackPosition * pixelPerFrame;
+        float arrowX = playbackPosition * pixelPerFrame;
         // The 10 px offset matches the slider's 10 px margin, since the slider width is the screen
         // width less 20. The last term moves the arrow up to one pixel left, and this shift fades
         // to zero at the right end.
-        ppf = ppf + 10.0f + (offset.left / 2.0f) - (((displayWidth - ppf) / displayWidth) * 1.0f);
+        arrowX = arrowX + 10.0f + (offset.left / 2.0f) - (((displayWidth - arrowX) / displayWidth) * 1.0f);
         // The arrow is 9 by 13 px and sits 57 px up from the bottom of the screen, since
         // pixelInset is measured from the bottom left.
-        Rect keyframeInset = new Rect(ppf, 57, 9, 13);
+        Rect keyframeInset = new Rect(arrowX, 57, 9, 13);
 
         return keyframeInset;
     }//PositionKeyframeArrow
@@ -1602,7 +1601,7 @@ public class OMS_MixerAnimator : MonoBehaviour
     {
         // This returns while keyframes are loading from file, so markers re-created from saved
         // data do not flag the keyframe data as changed.
-        if (createKeyframeOnSet2) return;
+        if (loadKeyframeOnSet) return;
 
         OMS_MixerIO omsIO = GetComponent<OMS_MixerIO>();
         if (omsIO != null)
@@ -1678,7 +1677,7 @@ public class OMS_MixerAnimator : MonoBehaviour
             AddKeyframeMarker();
             AutoGenerateKeyframe();
         }
-        else if (createKeyframeOnSet2)
+        else if (loadKeyframeOnSet)
         {
             AddKeyframeMarker();
             LoadKeyframeDataFromFile();
@@ -1699,9 +1698,9 @@ public class OMS_MixerAnimator : MonoBehaviour
 
     }
 
-    public void HidePanel(bool showPanel)
+    public void HidePanel(bool hide)
     {
-        hidePanel = showPanel;
+        hidePanel = hide;
     }
 
     public bool IsDataSaved()
