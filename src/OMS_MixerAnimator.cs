@@ -1420,9 +1420,7 @@ public class OMS_MixerAnimator : MonoBehaviour
         arrowX = arrowX + 10.0f + (offset.left / 2.0f) - (((displayWidth - arrowX) / displayWidth) * 1.0f);
         // The arrow is 9 by 13 px and sits 57 px up from the bottom of the screen, since
         // pixelInset is measured from the bottom left.
-        Rect keyframeInset = new Rect(arrowX, 57, 9, 13);
-
-        return keyframeInset;
+        return new Rect(arrowX, 57, 9, 13);
     }//PositionKeyframeArrow
 
     private void RemoveKeyframeArrow(string arrowName, int index)
