@@ -61,7 +61,7 @@ public class OMS_Mixer: MonoBehaviour
 
     private int buttonPosX;								//Calculated button position.
     private int buttonPosY;								//Calculated button position.
-    private int tempInt;								//A place holder.
+    private int sliderIndex;							//Whole-number index of the time slider thumb.
     private string displayTotalTime = string.Empty;		//A formatted time string.
 
     private float startTime = 0.0f;						//Time when recording begins. All other records measured from this point.
@@ -200,7 +200,7 @@ public class OMS_Mixer: MonoBehaviour
                     {
                         // A positive speed skips that many records each frame. At speed 3 the
                         // index goes 0, 3, 6 and is clamped to the last record.
-                        playbackIndex = playbackIndex + (int) playbackSpeed;
+                        playbackIndex = playbackIndex + playbackSpeed;
                         if (playbackIndex >= dataCount)
                         {
                             playbackIndex = (dataCount - 1);
@@ -283,8 +283,7 @@ public class OMS_Mixer: MonoBehaviour
                 {
                     errorMessage = "Manual restart required";
                 }
-                int mouseButtonNum = 0;
-                if (Input.GetMouseButtonDown(mouseButtonNum) == true)
+                if (Input.GetMouseButtonDown(0) == true)
                 {
                     errorMessage = "Manual restart required";
                 }
@@ -406,7 +405,7 @@ public class OMS_Mixer: MonoBehaviour
         else if (playMode == true)
         {
             // The whole-number part of the slider is the index shown in the counter.
-            tempInt = (int)sliderPosition;
+            sliderIndex = (int)sliderPosition;
 
             GUI.Box(new Rect(buttonPosX - 50, buttonPosY - 66, 200, 24), string.Empty);
 
@@ -418,7 +417,7 @@ public class OMS_Mixer: MonoBehaviour
             }
 
             GUI.skin.label.alignment = TextAnchor.UpperRight;
-            GUI.Label(new Rect(buttonPosX - 10, buttonPosY - 64, 154, 24), tempInt.ToString() + "/" + (dataCount - 1).ToString());
+            GUI.Label(new Rect(buttonPosX - 10, buttonPosY - 64, 154, 24), sliderIndex.ToString() + "/" + (dataCount - 1).ToString());
             GUI.skin.label.alignment = TextAnchor.UpperLeft;			//Reset to default
 
             //Display time slider
@@ -671,17 +670,17 @@ public class OMS_Mixer: MonoBehaviour
     /// </summary>
     private void FindAllRecordingObjects()
     {
-        OMS_Recorder tscript = null;
-        OMS_DiskIO dscript = null;
-        bool tAutoPlay = false;
-        bool tLoopPlayback = false;
+        OMS_Recorder recorder = null;
+        OMS_DiskIO diskIO = null;
+        bool mixerIOAutoPlay = false;
+        bool mixerIOLoopPlayback = false;
 
         //Grab script reference for auto play settings
         OMS_MixerIO mixerScript = gameObject.GetComponent<OMS_MixerIO>();
         if (mixerScript != null)
         {
-            tAutoPlay = mixerScript.autoPlay;
-            tLoopPlayback = mixerScript.loopPlayback;
+            mixerIOAutoPlay = mixerScript.autoPlay;
+            mixerIOLoopPlayback = mixerScript.loopPlayback;
         }
 
         //Find all game objects named "OMS_Parent" in the scene
@@ -693,34 +692,34 @@ public class OMS_Mixer: MonoBehaviour
             {
                 if (o.name == "OMS_Parent")
                 {
-                    tscript = o.GetComponent<OMS_Recorder>();
-                    if (tscript != null)
+                    recorder = o.GetComponent<OMS_Recorder>();
+                    if (recorder != null)
                     {
-                        parentRS.Add(tscript);
+                        parentRS.Add(recorder);
                         parentRSCount++;
 
                         //Set playback as looping
-                        tscript.loopPlayback = loopPlayback;
+                        recorder.loopPlayback = loopPlayback;
 
                         //Override the next scene autoload and set to pause on last frame
-                        tscript.pauseAutoNextScene = pauseAutoNextScene;
+                        recorder.pauseAutoNextScene = pauseAutoNextScene;
 
                         //Set auto save during recording mode
-                        tscript.autoSave = autoSave;
+                        recorder.autoSave = autoSave;
 
                         //Set auto record on start
-                        tscript.recordOnStart = recordOnStart;
+                        recorder.recordOnStart = recordOnStart;
 
-                        recordingScript.Add(tscript);
+                        recordingScript.Add(recorder);
 
-                        dscript = o.gameObject.GetComponent<OMS_DiskIO>();
-                        if (dscript != null)
+                        diskIO = o.gameObject.GetComponent<OMS_DiskIO>();
+                        if (diskIO != null)
                         {
-                            recordingIOScript.Add(dscript);
+                            recordingIOScript.Add(diskIO);
 
                             //Set auto play
-                            dscript.autoPlay = tAutoPlay;
-                            dscript.loopPlayback = tLoopPlayback;
+                            diskIO.autoPlay = mixerIOAutoPlay;
+                            diskIO.loopPlayback = mixerIOLoopPlayback;
                         }
                         else
                         {
@@ -741,32 +740,32 @@ public class OMS_Mixer: MonoBehaviour
                         {
                             if (t.name == "OMS_Child")
                             {
-                                tscript = t.gameObject.GetComponent<OMS_Recorder>();
-                                if (tscript != null)
+                                recorder = t.gameObject.GetComponent<OMS_Recorder>();
+                                if (recorder != null)
                                 {
-                                    recordingScript.Add(tscript);
+                                    recordingScript.Add(recorder);
                                     recordingScriptCount++;
 
                                     //Set playback as looping
-                                    tscript.loopPlayback = loopPlayback;
+                                    recorder.loopPlayback = loopPlayback;
 
                                     //Override the next scene autoload and set to pause on last frame
-                                    tscript.pauseAutoNextScene = pauseAutoNextScene;
+                                    recorder.pauseAutoNextScene = pauseAutoNextScene;
 
                                     //Set auto save during recording mode
-                                    tscript.autoSave = autoSave;
+                                    recorder.autoSave = autoSave;
 
                                     //Set auto record on start
-                                    tscript.recordOnStart = recordOnStart;
+                                    recorder.recordOnStart = recordOnStart;
 
-                                    dscript = t.gameObject.GetComponent<OMS_DiskIO>();
-                                    if (dscript != null)
+                                    diskIO = t.gameObject.GetComponent<OMS_DiskIO>();
+                                    if (diskIO != null)
                                     {
-                                        recordingIOScript.Add(dscript);
+                                        recordingIOScript.Add(diskIO);
 
                                         //Set auto play
-                                        dscript.autoPlay = tAutoPlay;
-                                        dscript.loopPlayback = tLoopPlayback;
+                                        diskIO.autoPlay = mixerIOAutoPlay;
+                                        diskIO.loopPlayback = mixerIOLoopPlayback;
                                     }
                                     else
                                     {
@@ -902,9 +901,7 @@ public class OMS_Mixer: MonoBehaviour
         displayMinutes = (int)(timeSinceStart / 60);
         displaySeconds = (int)(timeSinceStart % 60);
         displayDecimal = (int)(timeSinceStart * 10 % 10);
-        string timeString = string.Format("{0:00}:{1:00}:{2:00}", displayMinutes, displaySeconds, displayDecimal);
-
-        return timeString;
+        return string.Format("{0:00}:{1:00}:{2:00}", displayMinutes, displaySeconds, displayDecimal);
     }
 
     private void EnableMainCamera(bool enable)
@@ -1289,7 +1286,7 @@ public class OMS_Mixer: MonoBehaviour
         {
             // playbackIndex is used to index dataKeyframe without a bounds check, so it must be
             // within the recorded data when this runs.
-            animatorScript.SetCurrentIndex(playbackIndex, (int)dataKeyframe[playbackIndex], sliderPosition);
+            animatorScript.SetCurrentIndex(playbackIndex, dataKeyframe[playbackIndex], sliderPosition);
         }
     }
 
