@@ -969,11 +969,11 @@ public class OMS_DiskIO : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// True hides the panel and false shows it, despite the parameter name.
+	/// True hides the panel and false shows it.
 	/// </summary>
-	public void HidePanel(bool showPanel)
+	public void HidePanel(bool hide)
 	{
-		hidePanel = showPanel;
+		hidePanel = hide;
 	}
 	
 	public void ClearFilename()

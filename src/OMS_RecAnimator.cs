@@ -1955,11 +1955,11 @@ public class OMS_RecAnimator : MonoBehaviour {
 	/// <summary>
 	/// Hide or show the GUI panel for OMS_RecAnimator from another script.
 	/// </summary>
-	/// <param name='showPanel'>
+	/// <param name='hide'>
 	/// If set to <c>true</c> the panel is hidden.
 	/// </param>
-	public void HidePanel(bool showPanel) {
-		hidePanel = showPanel;
+	public void HidePanel(bool hide) {
+		hidePanel = hide;
 	}
 	
 	/// <summary>

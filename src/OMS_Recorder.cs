@@ -1224,9 +1224,7 @@ public class OMS_Recorder : MonoBehaviour
 		// Tenths is a float holding a whole number, so the 00 format shows it as two digits.
 		tenths = (int)(fTimeValue * 10 % 10);
 		
-		string timeString = string.Format("{0:00}:{1:00}:{2:00}", minutes, seconds, tenths);
-		
-		return timeString;
+		return string.Format("{0:00}:{1:00}:{2:00}", minutes, seconds, tenths);
 	}
 	
 	/* CAMERA */

@@ -535,10 +535,10 @@ public class OMS_Website : MonoBehaviour {
 	}
 
 	// Setter to turn the control panel on or off
-	public void HidePanel(bool showPanel)
+	public void HidePanel(bool hide)
 	{
 		// Update the flag
-		hidePanel = showPanel;
+		hidePanel = hide;
 	}
 
 	// Sets the path of the logged data file to load and play back
